@@ -1,0 +1,21 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class UI_FontChanger : MonoBehaviour
+{
+    // Use this for initialization
+    void Awake()
+    {
+        UnityEngine.UI.Text text = GetComponent<UnityEngine.UI.Text>();
+
+        if (text != null)
+        {
+            // Only non-default languages switch font, and only when LanguageData gave a font for
+            // them.
+            if(LocalisationSystem.m_currentLanguage != LocalisationSystem.m_defaultLanguage && LocalisationSystem.m_font != null)
+            {
+                text.font = LocalisationSystem.m_font;
+            }
+        }
+    }
+}

@@ -1,0 +1,34 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class UI_LocalisationText : MonoBehaviour
+{
+    public string m_localisationID;
+
+    // Use this for initialization
+    void Awake()
+    {
+        UnityEngine.UI.Text text = GetComponent<UnityEngine.UI.Text>();
+
+        if (text != null)
+        {
+            if (!string.IsNullOrEmpty(m_localisationID))
+            {
+                // Instance loads the table on first use, which also sets m_currentLanguage and
+                // m_font before the font check below.
+                text.text = LocalisationSystem.Instance.GetText(m_localisationID);
+            }
+
+            // The font is swapped even without an ID, so fixed text still matches the language's
+            // font.
+            if(LocalisationSystem.m_currentLanguage != LocalisationSystem.m_defaultLanguage && LocalisationSystem.m_font != null)
+            {
+                text.font = LocalisationSystem.m_font;
+            }
+        }
+        else
+        {
+            Debug.Log("ERROR: UI_LocalisationText attached to component that doesn't have text component [CLICK ME]", gameObject);
+        }
+    }
+}
