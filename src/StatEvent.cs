@@ -1,0 +1,5 @@
+public enum StatEvent
+{
+	Landed,
+	Launched
+}

@@ -1,0 +1,78 @@
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// One named table of the save data: typed values (integer, string, bool, DateTime) by key.
+/// A getter gives the caller's default when the key is absent or holds a value of another type.
+/// </summary>
+public class scProfileTable
+{
+	//--Read and filled by scProfileData when it writes and reads the save file
+	internal Dictionary<string, object> m_values = new Dictionary<string, object>();
+
+	public int GetIntegerValue(string key, int defaultValue)
+	{
+		object value;
+		if (m_values.TryGetValue(key, out value) && value is int)
+		{
+			return (int)value;
+		}
+		return defaultValue;
+	}
+
+	public void SetIntegerValue(string key, int value)
+	{
+		m_values[key] = value;
+	}
+
+	/// <summary>
+	/// An absent key gives null.
+	/// </summary>
+	public string GetStringValue(string key)
+	{
+		object value;
+		if (m_values.TryGetValue(key, out value))
+		{
+			return value as string;
+		}
+		return null;
+	}
+
+	public void SetStringValue(string key, string value)
+	{
+		m_values[key] = value;
+	}
+
+	public bool GetBoolValue(string key, bool defaultValue)
+	{
+		object value;
+		if (m_values.TryGetValue(key, out value) && value is bool)
+		{
+			return (bool)value;
+		}
+		return defaultValue;
+	}
+
+	public void SetBoolValue(string key, bool value)
+	{
+		m_values[key] = value;
+	}
+
+	/// <summary>
+	/// An absent key gives the default, or DateTime.MinValue (long ago) when no default is given.
+	/// </summary>
+	public DateTime GetDateTimeValue(string key, DateTime? defaultValue = null)
+	{
+		object value;
+		if (m_values.TryGetValue(key, out value) && value is DateTime)
+		{
+			return (DateTime)value;
+		}
+		return defaultValue ?? DateTime.MinValue;
+	}
+
+	public void SetDateTimeValue(string key, DateTime value)
+	{
+		m_values[key] = value;
+	}
+}
