@@ -67,8 +67,10 @@ public static class Host
             ?? throw new ArgumentException("no method " + typeAndMethod);
         ParameterInfo[] parameters = method.GetParameters();
         object[] args = new object[parameters.Length];
-        GameObject labelled = label == null ? null : ObjectShowing(label) ?? throw new ArgumentException("nothing shows " + label);
-        if (parameters.Length == 1 && typeof(Component).IsAssignableFrom(parameters[0].ParameterType))
+        bool takesComponent = parameters.Length == 1 && typeof(Component).IsAssignableFrom(parameters[0].ParameterType);
+        GameObject labelled = label == null ? null
+            : ObjectShowing(label, takesComponent ? parameters[0].ParameterType : type) ?? throw new ArgumentException("nothing shows " + label);
+        if (takesComponent)
         {
             args[0] = labelled?.GetComponentInParent(parameters[0].ParameterType);
             labelled = null;
@@ -94,9 +96,13 @@ public static class Host
         return null;
     }
 
-    static GameObject ObjectShowing(string label)
+    // The object showing that text, preferring one with a live `near` component on it, its parents or children.
+    static GameObject ObjectShowing(string label, Type near)
     {
-        return UnityEngine.Object.FindObjectsOfType<Text>().FirstOrDefault(t => t.text == label)?.gameObject;
+        Text[] showing = UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.text == label).ToArray();
+        Component[] live = UnityEngine.Object.FindObjectsOfType(near).Cast<Component>().ToArray();
+        Text related = showing.FirstOrDefault(t => live.Any(c => t.transform.IsChildOf(c.transform) || c.transform.IsChildOf(t.transform)));
+        return (related ?? showing.FirstOrDefault())?.gameObject;
     }
 
     public static void Show(TextWriter output)

@@ -93,6 +93,15 @@ public class scController : MonoBehaviour
     }
 
     /// <summary>
+    /// Drops the save data held (the save was deleted); the next use of GameDataInstance loads it
+    /// afresh.
+    /// </summary>
+    public static void ForgetGameData()
+    {
+        s_gameData = null;
+    }
+
+    /// <summary>
     /// Each level scene of the zones' level files to its zone's ZoneNumber.
     /// </summary>
     public static Dictionary<string, int> m_levelToZoneMapping

@@ -20,6 +20,10 @@ public class scCustomisationButton : MonoBehaviour
     private static List<scCustomisationButton> m_activeButtons = new List<scCustomisationButton>();
 
     public Image m_icon;
+    /// <summary>
+    /// Shows the item's resource name.
+    /// </summary>
+    public Text m_label;
     public GameObject m_selectedMarker;
     public GameObject m_lockedMarker;
 
@@ -58,6 +62,7 @@ public class scCustomisationButton : MonoBehaviour
         m_category = category;
         m_resourceName = scItemKing.GetResourceName(item);
         m_icon.sprite = Resources.Load<Sprite>(scItemKing.GetIconPath(item));
+        m_label.text = m_resourceName;
 
         SetUnlocked(unlocked);
         RefreshSelected();

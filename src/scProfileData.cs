@@ -146,7 +146,8 @@ public class scProfileData
 	}
 
 	/// <summary>
-	/// Removes the save file and every table held.
+	/// Removes the save file and every table held; the game data read from them goes too, so the
+	/// next use starts a new player.
 	/// </summary>
 	public void DeleteGameData()
 	{
@@ -156,6 +157,7 @@ public class scProfileData
 			File.Delete(path);
 		}
 		m_tables.Clear();
+		scController.ForgetGameData();
 	}
 
 	private static string Escape(string text)

@@ -272,7 +272,8 @@ namespace UnityEngine
             foreach (Component c in all)
                 if (Alive(c) && !c.m_started && c.m_awoken) { c.m_started = true; Send(c, "Start"); }
             foreach (Component c in all) if (Alive(c) && c.m_started) Send(c, "Update");
-            foreach (Component c in all) if (Alive(c)) TickCoroutines(c, false);
+            // Coroutines run on while their behaviour is disabled, as in Unity; only an inactive object stops them.
+            foreach (Component c in all) if (!c.m_destroyed && c.gameObject.activeInHierarchy) TickCoroutines(c, false);
             foreach (Component c in all) if (Alive(c) && c.m_started) Send(c, "LateUpdate");
             foreach (Component c in Behaviours()) TickCoroutines(c, true);
             Animator.ApplyStateEnds();
