@@ -122,7 +122,7 @@ public static class MenuScene
         menu.m_qualityTextLow = SceneKit.Label("QualityLow", settings, "Low");
 
         // Main menu pieces.
-        menu.m_newCustomisationsUnlocked = SceneKit.Make("NewUnlocksBadge", canvas);
+        menu.m_newCustomisationsUnlocked = SceneKit.Label("NewUnlocksBadge", canvas, "New").gameObject;
         menu.m_planetTapAnimator = SceneKit.Add<Animator>("Planet", canvas);
         var lives = SceneKit.Add<scTotalLivesDisplay>("LivesDisplay", canvas);
         lives.m_totalLives = SceneKit.Label("LivesCount", lives.transform);
@@ -281,8 +281,8 @@ public static class MenuScene
         var button = root.GetComponent<scCustomisationButton>();
         button.m_icon = SceneKit.Add<Image>("Icon", root.transform);
         button.m_label = SceneKit.Label("Name", root.transform);
-        button.m_selectedMarker = SceneKit.Make("Selected", root.transform);
-        button.m_lockedMarker = SceneKit.Make("Locked", root.transform);
+        button.m_selectedMarker = SceneKit.Label("Selected", root.transform, "(selected)").gameObject;
+        button.m_lockedMarker = SceneKit.Label("Locked", root.transform, "(locked)").gameObject;
         return root;
     }
 }
