@@ -87,6 +87,7 @@ public class scController : MonoBehaviour
                     zone.ZoneUnlocked = s_gameData.GetZoneUnlocked(zone.ZoneSaveID);
                     s_gameData.AddZoneData(zone);
                 }
+                scPlayerCustomisationStorer.LoadSaveData();
             }
             return s_gameData;
         }
@@ -182,6 +183,11 @@ public class scController : MonoBehaviour
     /// </summary>
     private void OnSceneStart()
     {
+        //--After the save data was deleted (the menu's DeleteDataPressed) a new player starts
+        if (scProfileData.DataDeleted)
+        {
+            s_gameData = null;
+        }
         s_isDead = false;
         s_levelCompleted = false;
         s_levelChangeRequested = false;

@@ -15,15 +15,8 @@ public static class scPlayerCustomisationStorer
     public static string m_lastUnlockedselectedShipMaterial;
 
     /// <summary>
-    /// Loaded on first use, so a level started without the menu flies the saved ship.
-    /// </summary>
-    static scPlayerCustomisationStorer()
-    {
-        LoadSaveData();
-    }
-
-    /// <summary>
-    /// The saved CurrentShipModel/Trail/Material, or for a profile that never saved one the item
+    /// Run when the save data is loaded (scController.GameDataInstance), so a level started without the
+    /// menu flies the saved ship. The saved CurrentShipModel/Trail/Material, or for a profile that never saved one the item
     /// of that category unlocked by default.
     /// </summary>
     public static void LoadSaveData()

@@ -52,6 +52,7 @@ public class scProfileData
 	public void LoadGameDataFromFile()
 	{
 		m_tables.Clear();
+		DataDeleted = false;
 
 		string path = SaveFilePath;
 		if (!File.Exists(path))
@@ -146,10 +147,16 @@ public class scProfileData
 	}
 
 	/// <summary>
+	/// True from DeleteGameData until the next load, so the holder of the game data knows to load it afresh.
+	/// </summary>
+	public static bool DataDeleted { get; private set; }
+
+	/// <summary>
 	/// Removes the save file and every table held.
 	/// </summary>
 	public void DeleteGameData()
 	{
+		DataDeleted = true;
 		string path = SaveFilePath;
 		if (File.Exists(path))
 		{

@@ -17,11 +17,13 @@ public abstract class GameTest : IDisposable
     {
         Debug.enabled = false;
         EngineHost.Reset();
+        Application.persistentDataPath = m_dataPath;
         ResetStatics(typeof(scController).Assembly);
         ResetStatics(typeof(Host).Assembly);
         UnityEngine.Purchasing.StandInStore.ResetForTest();
         Application.persistentDataPath = m_dataPath;
         Application.systemLanguage = SystemLanguage.English;
+        Resources.folder = Path.Combine(AppContext.BaseDirectory, "Resources");
         Host.Start();
     }
 
@@ -41,14 +43,20 @@ public abstract class GameTest : IDisposable
 
     protected static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
 
-    // Static fields go back to their initial values: the type initializer runs again, others are cleared.
+    // Static fields go back to their initial values: all are cleared, then the type initializers run again
+    // (a second round for those that needed another type's statics first).
     static void ResetStatics(Assembly assembly)
     {
-        foreach (Type type in assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition))
-        {
+        Type[] types = assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition).ToArray();
+        foreach (Type type in types)
             foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-            type.TypeInitializer?.Invoke(null, null);
-        }
+        foreach (Type type in types.Where(t => t.TypeInitializer != null).Where(t => !Initialise(t)).ToList()) type.TypeInitializer.Invoke(null, null);
+    }
+
+    static bool Initialise(Type type)
+    {
+        try { type.TypeInitializer.Invoke(null, null); return true; }
+        catch (TargetInvocationException) { return false; }
     }
 }

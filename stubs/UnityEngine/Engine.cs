@@ -162,6 +162,8 @@ namespace UnityEngine
     public static class Resources
     {
         private static readonly string[] s_textExtensions = { ".csv", ".json", ".txt" };
+        // Where text assets are read from: Resources/ beside the running assembly, unless a test points elsewhere.
+        public static string folder = Path.Combine(AppContext.BaseDirectory, "Resources");
 
         public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
         public static Object Load(string path) { return Load(path, null); }
@@ -173,7 +175,7 @@ namespace UnityEngine
             if (type == null || type == typeof(TextAsset) || type == typeof(Object))
                 foreach (string ext in s_textExtensions)
                 {
-                    string file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ext);
+                    string file = Path.Combine(folder, path + ext);
                     if (File.Exists(file)) return new TextAsset(File.ReadAllText(file)) { name = Path.GetFileName(path) };
                 }
             if (type == null || type == typeof(GameObject) || type == typeof(Object))

@@ -1,0 +1,65 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class LocalisationTests : GameTest
+{
+    static Text LocalisedText(string id, Type component)
+    {
+        Text text = null;
+        EngineHost.Build(() =>
+        {
+            text = SceneKit.Label("Label", null);
+            if (component == typeof(UI_LocalisationText)) text.gameObject.AddComponent<UI_LocalisationText>().m_localisationID = id;
+            else text.gameObject.AddComponent(component);
+        });
+        return text;
+    }
+
+    // A localisation file of the test's own, for the rules the shipped file has no row for.
+    static void UseFiles(string csv)
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "loc-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(Path.Combine(folder, "Localisation"));
+        File.WriteAllText(Path.Combine(folder, "Localisation", "Localisations.csv"), csv);
+        File.Copy(Path.Combine(Resources.folder, "Localisation", "LanguageData.json"), Path.Combine(folder, "Localisation", "LanguageData.json"));
+        Resources.folder = folder;
+    }
+
+    [Fact]
+    public void TextShowsItsRowInTheMachinesLanguageAfterAwake()
+    {
+        Assert.Equal("Tap to begin", LocalisedText("TITLE_BEGIN", typeof(UI_LocalisationText)).text);
+        Assert.Equal("Sorry, your purchases could not be restored.", LocalisationSystem.Instance.GetText("TEXT_RESTOREPURCHASEFAIL"));
+        Assert.Equal("NO TEXT FOUND", LocalisationSystem.Instance.GetText("NOT_AN_ID"));
+        Assert.Null(LocalisationSystem.m_font);
+    }
+
+    [Fact]
+    public void EmptyCellIsMarkedAndFirstOfTwoRowsWins()
+    {
+        UseFiles("ID,English,French\nA,first,premier\nA,second,second\nB,,vide\n");
+        Assert.Equal("first", LocalisationSystem.Instance.GetText("A"));
+        Assert.Equal("MISSING_LOCALISATION", LocalisationSystem.Instance.GetText("B"));
+    }
+
+    [Fact]
+    public void AnotherLanguagePicksItsColumnFontAndDirection()
+    {
+        Application.systemLanguage = SystemLanguage.French;
+        Text text = LocalisedText("TITLE_BEGIN", typeof(UI_LocalisationText));
+        Assert.Equal("Touchez pour commencer", text.text);
+        Assert.Equal("FrenchFont", text.font.name);
+        Assert.False(LocalisationSystem.m_RightToLeft);
+        Assert.Equal("FrenchFont", LocalisedText(null, typeof(UI_FontChanger)).font.name);
+    }
+
+    [Fact]
+    public void FontChangerKeepsTheFontInEnglish()
+    {
+        LocalisationSystem.m_font = new Font();
+        Assert.Null(LocalisedText(null, typeof(UI_FontChanger)).font);
+    }
+}
