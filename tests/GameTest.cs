@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -43,20 +45,21 @@ public abstract class GameTest : IDisposable
 
     protected static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
 
-    // Static fields go back to their initial values: all are cleared, then the type initializers run again
-    // (a second round for those that needed another type's statics first).
+    static readonly Dictionary<FieldInfo, object> s_initialStatics = new Dictionary<FieldInfo, object>();
+
+    // Static fields go back to the values their types started with (taken once, before any test ran);
+    // a collection starts again as a copy of its first contents.
     static void ResetStatics(Assembly assembly)
     {
-        Type[] types = assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition).ToArray();
-        foreach (Type type in types)
+        foreach (Type type in assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition))
             foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-        foreach (Type type in types.Where(t => t.TypeInitializer != null).Where(t => !Initialise(t)).ToList()) type.TypeInitializer.Invoke(null, null);
-    }
-
-    static bool Initialise(Type type)
-    {
-        try { type.TypeInitializer.Invoke(null, null); return true; }
-        catch (TargetInvocationException) { return false; }
+            {
+                if (f.IsLiteral || f.IsInitOnly) continue;
+                if (!s_initialStatics.ContainsKey(f)) s_initialStatics[f] = f.GetValue(null);
+                object value = s_initialStatics[f];
+                if (value is Array array) value = array.Clone();
+                else if (value is IList || value is IDictionary) value = Activator.CreateInstance(value.GetType(), value);
+                f.SetValue(null, value);
+            }
     }
 }

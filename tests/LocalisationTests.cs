@@ -59,6 +59,7 @@ public class LocalisationTests : GameTest
     [Fact]
     public void FontChangerKeepsTheFontInEnglish()
     {
+        LocalisationSystem.Instance.GetText("TITLE_BEGIN");
         LocalisationSystem.m_font = new Font();
         Assert.Null(LocalisedText(null, typeof(UI_FontChanger)).font);
     }
