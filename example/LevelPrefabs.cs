@@ -1,0 +1,194 @@
+// The prefabs a level loads by name, as the Unity editor's prefab assets would hold them: the level UI,
+// the trajectory predictor, the hold ring, the ship models and trails of scItemKing's resource names,
+// and the level select's custom planets named in the level files. (The ship materials need no prefab:
+// scRocket loads them as Material, which Resources gives as a blank placeholder.)
+using System;
+using SimpleJSON;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class LevelPrefabs
+{
+    // The out-of-lives popup that the action menu instantiates from its m_outOfLivesPrefab.
+    public const string OutOfLivesPopupPath = "LevelUI/OutOfLivesPopup";
+
+    public static void Register()
+    {
+        EngineHost.RegisterPrefab("UI", BuildUI);
+        EngineHost.RegisterPrefab(OutOfLivesPopupPath, BuildOutOfLivesPopup);
+        EngineHost.RegisterPrefab("TrajectoryPredictor", BuildTrajectoryPredictor);
+        EngineHost.RegisterPrefab("TouchHold", BuildTouchHold);
+
+        foreach (scItemKing.Items item in Enum.GetValues(typeof(scItemKing.Items)))
+        {
+            string resource = scItemKing.GetResourceName(item);
+            switch (scItemKing.GetCustomisationCategory(item))
+            {
+                case CustomisationCategory.Model:
+                    EngineHost.RegisterPrefab("CustomisationScreen/ShipModels/" + resource, () => BuildShipModel(resource));
+                    break;
+                case CustomisationCategory.Trail:
+                    EngineHost.RegisterPrefab("CustomisationScreen/Trails/" + resource, () => BuildTrail(resource));
+                    break;
+            }
+        }
+
+        foreach (string model in UnlockedModels())
+            EngineHost.RegisterPrefab("CustomLevelPlanets/" + model, () => SceneKit.Make(model, null, typeof(MeshRenderer)));
+
+        // Clips are assets: what the action menu's clips leave behind on its Image, which
+        // scTurnOffAnimatorWhenImageAlpha0 reads to turn the Animator off once the menu is out.
+        Animator.RegisterStateEnd("ActionMenu_In", a => SetImageAlpha(a, 1f));
+        Animator.RegisterStateEnd("ActionMenu_Out", a => SetImageAlpha(a, 0f));
+    }
+
+    static void SetImageAlpha(Animator animator, float alpha)
+    {
+        Image image = animator.GetComponent<Image>();
+        if (image == null) return;
+        Color color = image.color;
+        color.a = alpha;
+        image.color = color;
+    }
+
+    static System.Collections.Generic.IEnumerable<string> UnlockedModels()
+    {
+        var models = new System.Collections.Generic.HashSet<string>();
+        JSONArray zones = JSON.Parse(((TextAsset)Resources.Load("Zones")).text)["Zones"].AsArray;
+        for (int z = 0; z < zones.Count; z++)
+        {
+            JSONArray entries = JSON.Parse(((TextAsset)Resources.Load("Levels/" + (string)zones[z]["ZoneJson"])).text)["Levels"].AsArray;
+            for (int i = 0; i < entries.Count; i++)
+            {
+                string model = entries[i]["UnlockedModel"];
+                if (!string.IsNullOrEmpty(model)) models.Add(model);
+            }
+        }
+        return models;
+    }
+
+    // The level's UI: scCancelLaunch with its action menu (which is also the pause menu it shows), the
+    // rewind tutorial both use, the lives display; the rest filled with placeholders.
+    static GameObject BuildUI()
+    {
+        GameObject root = SceneKit.Make("UI", null);
+        scCancelLaunch cancelLaunch = root.AddComponent<scCancelLaunch>();
+
+        GameObject menuGo = SceneKit.Make("ActionMenu", root.transform, typeof(Image), typeof(Animator), typeof(scTurnOffAnimatorWhenImageAlpha0));
+        Image menuImage = menuGo.GetComponent<Image>();
+        menuImage.color = new Color(1f, 1f, 1f, 0f);
+        scActionMenu menu = menuGo.AddComponent<scActionMenu>();
+
+        scRewindTutorialController rewindTutorial = SceneKit.Add<scRewindTutorialController>("RewindTutorial", root.transform);
+        SceneKit.FillComponent(rewindTutorial);
+
+        cancelLaunch.m_actionMenu = menu;
+        cancelLaunch.m_actionMenuAnimator = menuGo.GetComponent<Animator>();
+        cancelLaunch.pauseMenu = menuGo;
+        cancelLaunch.m_rewindTutorialController = rewindTutorial;
+        cancelLaunch.m_superPredictorButton = SceneKit.Make("SuperPredictorButton", menuGo.transform, typeof(Button));
+
+        menu.m_rewindTutorialController = rewindTutorial;
+        menu.m_outOfLivesPrefab = (GameObject)Resources.Load(OutOfLivesPopupPath);
+        // The level scene's purchaser, which the UI is instantiated into.
+        menu.m_purchaser = UnityEngine.Object.FindObjectOfType<scPurchaser>();
+        menu.m_boostProduct0ID = "3boosts";
+        menu.m_boostProduct1ID = "6boosts";
+        menu.m_rewindProduct0ID = "3rewinds";
+        menu.m_rewindProduct1ID = "6rewinds";
+        menu.m_tracerProduct0ID = "3predictors";
+        menu.m_tracerProduct1ID = "6predictors";
+        menu.m_levelTitleText = SceneKit.Label("LevelTitle", menuGo.transform);
+        menu.m_retryButton = SceneKit.Make("RetryButton", menuGo.transform, typeof(Button));
+        menu.m_retyText = SceneKit.Label("RetryText", menu.m_retryButton.transform, "Retry");
+        menu.m_continueButton = SceneKit.Make("ContinueButton", menuGo.transform, typeof(Button));
+        menu.m_continueText = SceneKit.Label("ContinueText", menu.m_continueButton.transform, "Continue");
+        menu.m_product0 = Product("Product0", menuGo.transform, out menu.m_product0AutoText);
+        menu.m_product1 = Product("Product1", menuGo.transform, out menu.m_product1AutoText);
+
+        GameObject lives = SceneKit.Make("TotalLives", root.transform);
+        lives.AddComponent<scTotalLivesDisplay>().m_totalLives = SceneKit.Label("TotalLivesText", lives.transform);
+
+        SceneKit.Fill(root);
+        return root;
+    }
+
+    // A power-up pack of the action menu's store panel; its title scrolls when too long.
+    static scStoreProduct Product(string name, Transform parent, out UI_AutoTextFormatter titleFormatter)
+    {
+        scStoreProduct product = SceneKit.Add<scStoreProduct>(name, parent);
+        GameObject titleBox = SceneKit.Make("TitleBox", product.transform, typeof(RectTransform));
+        product.m_titleText = SceneKit.Label("Title", titleBox.transform);
+        titleFormatter = titleBox.AddComponent<UI_AutoTextFormatter>();
+        titleFormatter.m_textCopy = SceneKit.Label("TitleCopy", titleBox.transform);
+        SceneKit.FillComponent(product);
+        return product;
+    }
+
+    static GameObject BuildOutOfLivesPopup()
+    {
+        GameObject root = SceneKit.Make("OutOfLivesPopup", null);
+        GameObject popupGo = SceneKit.Make("Popup", root.transform, typeof(Animator));
+        scOutOfLifePopup popup = popupGo.AddComponent<scOutOfLifePopup>();
+        popup.m_popupAnimator = popupGo.GetComponent<Animator>();
+        popup.m_heartFillImages = new Image[5];
+        for (int i = 0; i < popup.m_heartFillImages.Length; i++)
+            popup.m_heartFillImages[i] = SceneKit.Add<Image>("Heart" + i, popupGo.transform);
+        popup.m_timeRemainingText = SceneKit.Label("TimeRemaining", popupGo.transform);
+        popup.m_timeRemainingText2 = SceneKit.Label("TimeRemaining2", popupGo.transform);
+        popup.m_iapPriceText = SceneKit.Label("UnlimitedLivesPrice", popupGo.transform);
+        popupGo.SetActive(false);
+        return root;
+    }
+
+    static GameObject BuildTrajectoryPredictor()
+    {
+        GameObject root = SceneKit.Make("TrajectoryPredictor", null, typeof(scGravityMovement), typeof(LineRenderer), typeof(Animator));
+        root.AddComponent<scTrajectoryPredictor>().m_trajectorAnimator = root.GetComponent<Animator>();
+        return root;
+    }
+
+    // The hold ring: its 300-point square is the safe area a held finger may not leave.
+    static GameObject BuildTouchHold()
+    {
+        GameObject root = SceneKit.Make("TouchHold", null, typeof(Animator));
+        scTouchHold hold = root.AddComponent<scTouchHold>();
+        hold.m_animator = root.GetComponent<Animator>();
+        hold.m_ring = SceneKit.Add<RectTransform>("Ring", root.transform);
+        hold.m_ring.sizeDelta = new Vector2(300f, 300f);
+        hold.m_holdIndicator = SceneKit.Add<RectTransform>("HoldIndicator", root.transform);
+        hold.m_holdIndicator.sizeDelta = new Vector2(80f, 80f);
+        return root;
+    }
+
+    // A ship model: its box collider (tagged "PlayerVisible", which pickups look for), the points that
+    // hit death planets, its renderer and an animator the rocket stops while landed.
+    static GameObject BuildShipModel(string resource)
+    {
+        GameObject root = SceneKit.Make(resource, null, typeof(MeshRenderer));
+        root.tag = "PlayerVisible";
+        BoxCollider box = root.AddComponent<BoxCollider>();
+        box.size = new Vector3(0.6f, 1f, 0.6f);
+
+        scRocketCustomisationLinks links = root.AddComponent<scRocketCustomisationLinks>();
+        links.m_boxCollider = box;
+        links.m_renderer = root.GetComponent<MeshRenderer>();
+        links.m_additionalRenderers = new MeshRenderer[0];
+        links.m_animators = new[] { SceneKit.Add<Animator>("Thruster", root.transform) };
+        GameObject nose = SceneKit.Make("DeathPointNose", root.transform);
+        nose.transform.localPosition = new Vector3(0f, 0.5f, 0f);
+        GameObject tail = SceneKit.Make("DeathPointTail", root.transform);
+        tail.transform.localPosition = new Vector3(0f, -0.5f, 0f);
+        links.m_deathPoints = new[] { nose, tail };
+        return root;
+    }
+
+    // A trail: a particle part that follows the ship (scTrailCustomisation) and a trail renderer.
+    static GameObject BuildTrail(string resource)
+    {
+        GameObject root = SceneKit.Make(resource, null);
+        SceneKit.Make("Particles", root.transform, typeof(ParticleSystem), typeof(scTrailCustomisation));
+        SceneKit.Add<TrailRenderer>("Trail", root.transform).time = 0.5f;
+        return root;
+    }
+}
