@@ -198,10 +198,14 @@ public static class LevelScenes
         {
             scAsteroid on = rocket.getAttachedAsteroid();
             output.WriteLine("rocket: at " + Xy(rocket.transform.position) + " facing " + Xy(rocket.transform.up)
-                + (rocket.getIsAttached() && on != null ? " landed on " + on.name : " flying")
+                + (rocket.getIsAttached() && on != null ? " landed on " + on.name : " flying") + (rocket.BoostActive ? " boosting" : "")
                 + ", sound " + (rocket.m_audioSource.clip == null ? "none" : rocket.m_audioSource.clip.name)
                 + (rocket.m_audioSource.isPlaying ? " playing" : ""));
         }
+        scTrajectoryPredictor predictor = Object.FindObjectOfType<scTrajectoryPredictor>();
+        LineRenderer path = predictor == null ? null : predictor.GetComponent<LineRenderer>();
+        if (path != null && path.enabled && path.positionCount > 0)
+            output.WriteLine("predicted path: " + path.positionCount + " points, ends at " + Xy(path.GetPosition(path.positionCount - 1)));
         if (Camera.main != null) output.WriteLine("camera: at " + Xy(Camera.main.transform.position) + " z " + F(Camera.main.transform.position.z, "0.0"));
         foreach (scAsteroid planet in Object.FindObjectsOfType<scAsteroid>())
             output.WriteLine("planet " + planet.name + ": at " + Xy(planet.transform.position) + " turned " + F(planet.transform.eulerAngles.z, "0") + " deg");

@@ -26,16 +26,17 @@ public class scProfileTable
 	}
 
 	/// <summary>
-	/// An absent key gives null.
+	/// An absent key gives an empty string, as Unity's PlayerPrefs.GetString does: a new profile's
+	/// LastLevelPlayed is used as a level ID (the rocket counts an attempt of it in a bonus game).
 	/// </summary>
 	public string GetStringValue(string key)
 	{
 		object value;
-		if (m_values.TryGetValue(key, out value))
+		if (m_values.TryGetValue(key, out value) && value is string)
 		{
-			return value as string;
+			return (string)value;
 		}
-		return null;
+		return string.Empty;
 	}
 
 	public void SetStringValue(string key, string value)
