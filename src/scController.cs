@@ -70,7 +70,8 @@ public class scController : MonoBehaviour
     {
         get
         {
-            if (s_gameData == null)
+            //--A deleted save (the menu's DeleteDataPressed) is loaded afresh at its next use: a new player
+            if (s_gameData == null || scProfileData.DataDeleted)
             {
                 s_gameData = scGameData.LoadGameDataFromFile();
 
@@ -87,18 +88,10 @@ public class scController : MonoBehaviour
                     zone.ZoneUnlocked = s_gameData.GetZoneUnlocked(zone.ZoneSaveID);
                     s_gameData.AddZoneData(zone);
                 }
+                scPlayerCustomisationStorer.LoadSaveData();
             }
             return s_gameData;
         }
-    }
-
-    /// <summary>
-    /// Drops the save data held (the save was deleted); the next use of GameDataInstance loads it
-    /// afresh.
-    /// </summary>
-    public static void ForgetGameData()
-    {
-        s_gameData = null;
     }
 
     /// <summary>
@@ -191,6 +184,11 @@ public class scController : MonoBehaviour
     /// </summary>
     private void OnSceneStart()
     {
+        //--After the save data was deleted (the menu's DeleteDataPressed) a new player starts
+        if (scProfileData.DataDeleted)
+        {
+            s_gameData = null;
+        }
         s_isDead = false;
         s_levelCompleted = false;
         s_levelChangeRequested = false;

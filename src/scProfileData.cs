@@ -52,6 +52,7 @@ public class scProfileData
 	public void LoadGameDataFromFile()
 	{
 		m_tables.Clear();
+		DataDeleted = false;
 
 		string path = SaveFilePath;
 		if (!File.Exists(path))
@@ -146,18 +147,22 @@ public class scProfileData
 	}
 
 	/// <summary>
-	/// Removes the save file and every table held; the game data read from them goes too, so the
-	/// next use starts a new player.
+	/// True from DeleteGameData until the next load, so the holder of the game data knows to load it afresh.
+	/// </summary>
+	public static bool DataDeleted { get; private set; }
+
+	/// <summary>
+	/// Removes the save file and every table held.
 	/// </summary>
 	public void DeleteGameData()
 	{
+		DataDeleted = true;
 		string path = SaveFilePath;
 		if (File.Exists(path))
 		{
 			File.Delete(path);
 		}
 		m_tables.Clear();
-		scController.ForgetGameData();
 	}
 
 	private static string Escape(string text)

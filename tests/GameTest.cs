@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -17,11 +19,13 @@ public abstract class GameTest : IDisposable
     {
         Debug.enabled = false;
         EngineHost.Reset();
+        Application.persistentDataPath = m_dataPath;
         ResetStatics(typeof(scController).Assembly);
         ResetStatics(typeof(Host).Assembly);
         UnityEngine.Purchasing.StandInStore.ResetForTest();
         Application.persistentDataPath = m_dataPath;
         Application.systemLanguage = SystemLanguage.English;
+        Resources.folder = Path.Combine(AppContext.BaseDirectory, "Resources");
         Host.Start();
     }
 
@@ -41,14 +45,21 @@ public abstract class GameTest : IDisposable
 
     protected static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
 
-    // Static fields go back to their initial values: the type initializer runs again, others are cleared.
+    static readonly Dictionary<FieldInfo, object> s_initialStatics = new Dictionary<FieldInfo, object>();
+
+    // Static fields go back to the values their types started with (taken once, before any test ran);
+    // a collection starts again as a copy of its first contents.
     static void ResetStatics(Assembly assembly)
     {
         foreach (Type type in assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition))
-        {
             foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-            type.TypeInitializer?.Invoke(null, null);
-        }
+            {
+                if (f.IsLiteral || f.IsInitOnly) continue;
+                if (!s_initialStatics.ContainsKey(f)) s_initialStatics[f] = f.GetValue(null);
+                object value = s_initialStatics[f];
+                if (value is Array array) value = array.Clone();
+                else if (value is IList || value is IDictionary) value = Activator.CreateInstance(value.GetType(), value);
+                f.SetValue(null, value);
+            }
     }
 }
