@@ -199,6 +199,10 @@ namespace UnityEngine.Purchasing
         static IStoreListener s_listener;
         static Controller s_controller;
         static int s_transactionCount;
+        static readonly List<string> s_initiated = new List<string>();
+
+        //-- The ids of the purchases the game asked the store for, in order.
+        public static IReadOnlyList<string> PurchasesInitiated { get { return s_initiated; } }
 
         internal static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
@@ -231,6 +235,7 @@ namespace UnityEngine.Purchasing
             s_listener = null;
             s_controller = null;
             s_transactionCount = 0;
+            s_initiated.Clear();
         }
 
         class Controller : IStoreController, IExtensionProvider, IAppleExtensions
@@ -248,6 +253,7 @@ namespace UnityEngine.Purchasing
             //-- Every purchase is answered unpaid.
             public void InitiatePurchase(Product product)
             {
+                s_initiated.Add(product.definition.id);
                 m_listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
             }
 
