@@ -113,6 +113,7 @@ public static class Host
         foreach (Animator animator in UnityEngine.Object.FindObjectsOfType<Animator>())
             if (animator.currentState != null) output.WriteLine("animator " + animator.gameObject.name + ": " + animator.currentState);
         LevelScenes.Show(output);
+        MenuScene.Show(output);
         scGameData data = scController.GameDataInstance;
         output.WriteLine("lives " + data.TotalLives + ", tokens " + data.TotalTokens + ", stars " + data.TotalStarsCollected
             + ", boosts " + data.TotalBoosts + ", rewinds " + data.TotalRewinds + ", predictors " + data.TotalTrajectoryPredictors);

@@ -185,6 +185,22 @@ public static class MenuScene
         SceneKit.Fill(canvas.gameObject);
     }
 
+    // For the host's show: the menu's screen and the item in the centre of the ring in use.
+    public static void Show(System.IO.TextWriter output)
+    {
+        scGlobalMenuController menu = Object.FindObjectOfType<scGlobalMenuController>();
+        if (menu == null) return;
+        output.WriteLine("menu: " + menu.CurrentMenuState);
+        scMenuController ring = menu.ActiveController;
+        if (ring == null || !ring.enabled) return;
+        foreach (scMenuItem item in Object.FindObjectsOfType<scMenuItem>())
+        {
+            int index;
+            if (ring.MenuItemIsInSelectableSlot(item, out index))
+                output.WriteLine((ring is scZoneSelectController ? "zone" : "level") + " in the centre: " + item.GetComponentInChildren<Text>().text);
+        }
+    }
+
     // ---- popups ----
 
     static scSpecialOfferPopupController BuildSpecialOfferPopup(Transform parent)
