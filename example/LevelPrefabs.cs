@@ -103,6 +103,11 @@ public static class LevelPrefabs
         menu.m_retyText = SceneKit.Label("RetryText", menu.m_retryButton.transform, "Retry");
         menu.m_continueButton = SceneKit.Make("ContinueButton", menuGo.transform, typeof(Button));
         menu.m_continueText = SceneKit.Label("ContinueText", menu.m_continueButton.transform, "Continue");
+        // The challenge panel holds its text and icon, so they hide with it.
+        menu.m_challengePanel = SceneKit.Make("ChallengePanel", menuGo.transform, typeof(Animator));
+        menu.m_challengeAnimator = menu.m_challengePanel.GetComponent<Animator>();
+        menu.m_challengeText = SceneKit.Label("ChallengeText", menu.m_challengePanel.transform);
+        menu.m_challengeIcon = SceneKit.Add<Image>("ChallengeIcon", menu.m_challengePanel.transform);
         menu.m_product0 = Product("Product0", menuGo.transform, out menu.m_product0AutoText);
         menu.m_product1 = Product("Product1", menuGo.transform, out menu.m_product1AutoText);
 
