@@ -43,6 +43,7 @@ public class scTotalLivesDisplay : MonoBehaviour
             }
             else
             {
+                m_previousLives = 0;
                 DateTime timeRunOut = scController.GameDataInstance.GetProfileDateTime(scGameData.LIVES_EMPTY_TIME, null);
                 DateTime countDownTime = timeRunOut.AddSeconds(scController.LIFE_RECHARGE_TIME);
                 // Once the refill time passes, timeLeft becomes negative and the text shows
