@@ -47,19 +47,17 @@ public class InLevelControlTests : GameTest
     [Fact]
     public void QuitSpendsTheAttemptAndOpensTheMainMenuLevelSelectOpensTheLevelSelect()
     {
-        if (!EngineHost.HasScene("LevelSelect")) EngineHost.RegisterScene("LevelSelect", () => { });
         int lives = scController.GameDataInstance.TotalLives;
 
         Run("scene Level1_3Scene", "frames 30", "press scCancelLaunch.pauseGame", "press scCancelLaunch.quitPressed", "frames 70");
         Assert.Equal("LevelSelect", SceneManager.GetActiveScene().name);
         Assert.Equal(lives - 1, scController.GameDataInstance.TotalLives);
-        Assert.Equal(scGlobalMenuController.MenuState.Menu, scGlobalMenuController.m_skipToStateOnLoad);
-        Assert.False(scController.GoToLevelSelectOnLoad);
+        Assert.Equal(scGlobalMenuController.MenuState.Menu, Find<scGlobalMenuController>().CurrentMenuState);
         Assert.False(scController.Paused);
 
         Run("scene Level1_3Scene", "frames 30", "press scCancelLaunch.pauseGame", "press scCancelLaunch.levelSelectedPressed", "frames 70");
         Assert.Equal("LevelSelect", SceneManager.GetActiveScene().name);
-        Assert.True(scController.GoToLevelSelectOnLoad);
+        Assert.Equal(scGlobalMenuController.MenuState.LevelSelectScreen, Find<scGlobalMenuController>().CurrentMenuState);
         Assert.Equal(lives - 1, scController.GameDataInstance.TotalLives);
     }
 
