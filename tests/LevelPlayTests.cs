@@ -150,7 +150,6 @@ public class LevelPlayTests : GameTest
     [Fact]
     public void TheLastLevelOfAZoneLeadsBackToLevelSelect()
     {
-        if (!EngineHost.HasScene("LevelSelect")) EngineHost.RegisterScene("LevelSelect", () => { });
         Run("scene Level1_10Scene");
         FlyToEndPlanet();
         Assert.True(scController.GameDataInstance.GetLevelCompleted("Level1_10Scene"));
