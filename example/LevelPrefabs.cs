@@ -106,11 +106,41 @@ public static class LevelPrefabs
         menu.m_product0 = Product("Product0", menuGo.transform, out menu.m_product0AutoText);
         menu.m_product1 = Product("Product1", menuGo.transform, out menu.m_product1AutoText);
 
+        BuildPopups(menu, root.transform);
+
         GameObject lives = SceneKit.Make("TotalLives", root.transform);
         lives.AddComponent<scTotalLivesDisplay>().m_totalLives = SceneKit.Label("TotalLivesText", lives.transform);
 
         SceneKit.Fill(root);
         return root;
+    }
+
+    // The action menu's popups, hidden until shown: the skip-level offer (the menu shows the parent of its
+    // animator), the prize popup a skip ends with, and the free power-ups offer.
+    static void BuildPopups(scActionMenu menu, Transform parent)
+    {
+        GameObject skip = SceneKit.Make("SkipLevelPopup", parent);
+        GameObject skipPanel = SceneKit.Make("SkipLevelPanel", skip.transform, typeof(Animator));
+        menu.m_skipLevelPopupAnimator = skipPanel.GetComponent<Animator>();
+        menu.m_skipLevelSkipText = SceneKit.Label("SkipLevelName", skipPanel.transform);
+        skip.SetActive(false);
+
+        GameObject award = SceneKit.Make("AwardPrizesPopup", parent, typeof(Animator));
+        scAwardPrizesPopup prizes = award.AddComponent<scAwardPrizesPopup>();
+        prizes.m_popupAnimator = award.GetComponent<Animator>();
+        prizes.m_titleText = SceneKit.Label("AwardTitle", award.transform);
+        prizes.m_messageText = SceneKit.Label("AwardMessage", award.transform);
+        SceneKit.FillComponent(prizes);
+        award.SetActive(false);
+        menu.m_awardPrizesPopup = prizes;
+
+        GameObject offer = SceneKit.Make("FreePowerupsPopup", parent, typeof(Animator));
+        scSpecialOfferPopupController window = offer.AddComponent<scSpecialOfferPopupController>();
+        window.m_popupAnimator = offer.GetComponent<Animator>();
+        window.m_specialOfferContent = SceneKit.Make("SpecialOfferContent", offer.transform);
+        window.m_freePowerupsContent = SceneKit.Make("FreePowerupsContent", offer.transform);
+        offer.SetActive(false);
+        menu.m_freePowerupWindow = window;
     }
 
     // A power-up pack of the action menu's store panel; its title scrolls when too long.

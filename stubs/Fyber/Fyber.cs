@@ -9,6 +9,7 @@ namespace Fyber
         //-- Shows the rewarded video for the placement; onClosed gets true when it was watched to its end.
         public static void Show(string placementId, Action<bool> onClosed)
         {
+            UnityEngine.Debug.Log("Rewarded video " + placementId + " played to its end");
             onClosed(true);
         }
     }
