@@ -18,6 +18,9 @@ public static class LevelScenes
     public static readonly Vector3 EndPlanetPos = new Vector3(9f, 9f, 0f);
     public static readonly Vector3 DeathPlanetPos = new Vector3(-6f, 6f, 0f);
     public const float PlanetRadius = 1.5f;
+    public static readonly Vector3 ItemPickupPos = new Vector3(1f, 5.2f, 0f);
+    public static readonly Vector3 PowerupPickupPos = new Vector3(-1f, 5.5f, 0f);
+    public static readonly Vector3 LivesPickupPos = new Vector3(5f, 10.5f, 0f);
 
     public static void Register()
     {
@@ -167,8 +170,9 @@ public static class LevelScenes
         return laser;
     }
 
-    // The bonus game: the same planets, with pickups along the way up to the plain planet (an item, a
-    // power-up only, lives), and the end-of-bonus-game screen.
+    // The bonus game: the same planets, with pickups on the way (an item and a power-up only on the way up
+    // to the plain planet, lives on the way from it to the level-end planet), out of reach of the ship
+    // where it starts and lands, and the end-of-bonus-game screen.
     static void BuildBonusGame()
     {
         BuildCommon();
@@ -177,9 +181,9 @@ public static class LevelScenes
         Planet("EndPlanet", EndPlanetPos, 2f, 5f, PlanetSizes.Large, PlanetTypesKing.PlanetTypes.LevelEndPlanet, 30f);
         Rocket(StartPlanetPos + new Vector3(0f, PlanetRadius, 0f));
 
-        Pickup("ItemPickup", new Vector3(1f, 3.5f, 0f), false, false);
-        Pickup("PowerupPickup", new Vector3(-1f, 5f, 0f), true, false);
-        Pickup("LivesPickup", new Vector3(1f, 6.5f, 0f), false, true);
+        Pickup("ItemPickup", ItemPickupPos, false, false);
+        Pickup("PowerupPickup", PowerupPickupPos, true, false);
+        Pickup("LivesPickup", LivesPickupPos, false, true);
 
         GameObject endGo = SceneKit.Make("EndOfBonusGame", null);
         scEndOfBonusGame end = endGo.AddComponent<scEndOfBonusGame>();
@@ -209,10 +213,20 @@ public static class LevelScenes
         if (Camera.main != null) output.WriteLine("camera: at " + Xy(Camera.main.transform.position) + " z " + F(Camera.main.transform.position.z, "0.0"));
         foreach (scAsteroid planet in Object.FindObjectsOfType<scAsteroid>())
             output.WriteLine("planet " + planet.name + ": at " + Xy(planet.transform.position) + " turned " + F(planet.transform.eulerAngles.z, "0") + " deg");
+        foreach (scUnlockCollectable pickup in Object.FindObjectsOfType<scUnlockCollectable>())
+            output.WriteLine("pickup " + pickup.name + ": at " + Xy(pickup.transform.position) + PickupModel(pickup));
         foreach (scLazer laser in Object.FindObjectsOfType<scLazer>())
             output.WriteLine("laser " + laser.name + ": " + (laser.m_lazerOn ? "on" : "off") + ", beam " + F(laser.m_lazerBeam.transform.localScale.y, "0.00")
                 + (laser.m_lazerImplactParticle.activeInHierarchy ? ", impact at " + Xy(laser.m_lazerImplactParticle.transform.position) : ", no impact")
                 + ", rotor " + F(laser.m_visualRotate.m_rotationSpeed, "0") + " deg/s" + (laser.m_glowAnimator.currentState != null ? ", glow " + laser.m_glowAnimator.currentState : ""));
+    }
+
+    // The model a pickup shows (the copy it made of one of its models), which tells what it gives.
+    static string PickupModel(scUnlockCollectable pickup)
+    {
+        foreach (Transform child in pickup.transform)
+            if (child.name.EndsWith("(Clone)")) return ", shows " + child.name.Replace("(Clone)", "");
+        return "";
     }
 
     static string F(float value, string format)
