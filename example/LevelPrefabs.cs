@@ -103,8 +103,13 @@ public static class LevelPrefabs
         menu.m_retyText = SceneKit.Label("RetryText", menu.m_retryButton.transform, "Retry");
         menu.m_continueButton = SceneKit.Make("ContinueButton", menuGo.transform, typeof(Button));
         menu.m_continueText = SceneKit.Label("ContinueText", menu.m_continueButton.transform, "Continue");
-        menu.m_product0 = Product("Product0", menuGo.transform, out menu.m_product0AutoText);
-        menu.m_product1 = Product("Product1", menuGo.transform, out menu.m_product1AutoText);
+        // The power-up store panel, shown by ShowIAPPanel; its packs' titles get their text before
+        // their first frame, so that the scrolling titles measure it.
+        GameObject iapPanel = SceneKit.Make("PowerupIAPPanel", menuGo.transform, typeof(Animator));
+        menu.m_powerupIAPAnimator = iapPanel.GetComponent<Animator>();
+        menu.m_product0 = Product("Product0", iapPanel.transform, out menu.m_product0AutoText);
+        menu.m_product1 = Product("Product1", iapPanel.transform, out menu.m_product1AutoText);
+        iapPanel.SetActive(false);
 
         GameObject lives = SceneKit.Make("TotalLives", root.transform);
         lives.AddComponent<scTotalLivesDisplay>().m_totalLives = SceneKit.Label("TotalLivesText", lives.transform);
@@ -113,14 +118,19 @@ public static class LevelPrefabs
         return root;
     }
 
-    // A power-up pack of the action menu's store panel; its title scrolls when too long.
+    // A power-up pack of the action menu's store panel. Its title is one line in a 300 x 40 box and
+    // carries the formatter, which scrolls it when too long (sideways; the copy only a vertical
+    // ticker uses stays off).
     static scStoreProduct Product(string name, Transform parent, out UI_AutoTextFormatter titleFormatter)
     {
         scStoreProduct product = SceneKit.Add<scStoreProduct>(name, parent);
-        GameObject titleBox = SceneKit.Make("TitleBox", product.transform, typeof(RectTransform));
-        product.m_titleText = SceneKit.Label("Title", titleBox.transform);
-        titleFormatter = titleBox.AddComponent<UI_AutoTextFormatter>();
-        titleFormatter.m_textCopy = SceneKit.Label("TitleCopy", titleBox.transform);
+        product.m_titleText = SceneKit.Label("Title", product.transform);
+        product.m_titleText.fontSize = 24;
+        product.m_titleText.horizontalOverflow = HorizontalWrapMode.Overflow;
+        product.m_titleText.rectTransform.sizeDelta = new Vector2(300f, 40f);
+        titleFormatter = product.m_titleText.gameObject.AddComponent<UI_AutoTextFormatter>();
+        titleFormatter.m_textCopy = SceneKit.Label("TitleCopy", product.transform);
+        titleFormatter.m_textCopy.gameObject.SetActive(false);
         SceneKit.FillComponent(product);
         return product;
     }

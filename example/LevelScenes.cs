@@ -215,6 +215,13 @@ public static class LevelScenes
             output.WriteLine("planet " + planet.name + ": at " + Xy(planet.transform.position) + " turned " + F(planet.transform.eulerAngles.z, "0") + " deg");
         foreach (scUnlockCollectable pickup in Object.FindObjectsOfType<scUnlockCollectable>())
             output.WriteLine("pickup " + pickup.name + ": at " + Xy(pickup.transform.position) + PickupModel(pickup));
+        foreach (Text label in Object.FindObjectsOfType<Text>())
+        {
+            UI_AutoTextFormatter formatter = label.GetComponent<UI_AutoTextFormatter>();
+            if (formatter != null)
+                output.WriteLine("formatted label " + label.transform.parent.name + "/" + label.name + ": x " + F(label.transform.localPosition.x, "0.0")
+                    + (formatter.enabled ? "" : ", formatter off"));
+        }
         foreach (scLazer laser in Object.FindObjectsOfType<scLazer>())
             output.WriteLine("laser " + laser.name + ": " + (laser.m_lazerOn ? "on" : "off") + ", beam " + F(laser.m_lazerBeam.transform.localScale.y, "0.00")
                 + (laser.m_lazerImplactParticle.activeInHierarchy ? ", impact at " + Xy(laser.m_lazerImplactParticle.transform.position) : ", no impact")
