@@ -164,7 +164,9 @@ public class scActionMenu : MonoBehaviour
 
 		UpdatePowerupText();
 		int levelId = m_controller.getLevel() + 1;
-		m_levelTitleText.text = LocalisationSystem.Instance.GetText("LABEL_LEVEL") + " " + scController.m_levelToZoneMapping[scController.GameDataInstance.LastLevelPlayed] + "-" + levelId;
+		int zoneNumber;
+		scController.m_levelToZoneMapping.TryGetValue(scController.GameDataInstance.LastLevelPlayed ?? "", out zoneNumber);
+		m_levelTitleText.text = LocalisationSystem.Instance.GetText("LABEL_LEVEL") + " " + zoneNumber + "-" + levelId;
 		
 		m_powerupIAPAnimator.gameObject.SetActive(false);
 		m_boostInformationAnimator.gameObject.SetActive(false);

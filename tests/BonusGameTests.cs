@@ -39,12 +39,12 @@ public class BonusGameTests : GameTest
     [Fact]
     public void ABonusGameUnlocksAnItemAddsAPowerupAndLivesThenReturnsToTheMenu()
     {
-        if (!EngineHost.HasScene("LevelSelect")) EngineHost.RegisterScene("LevelSelect", () => { });
-        Run("scene LevelSelect");
+        Run("scene LevelSelect", "frames 2", "press scGlobalMenuController.BonusGameWindowButtonClicked");
+        Assert.True(Find<scGlobalMenuController>().m_bonusGamePopup.activeSelf);
+        Assert.True(Data.GetProfileBool(scGameData.FIRST_TIME_BONUS_SCREEN), "the help shows the first time");
         UnityEngine.Random.InitState(2);
-        // The bonus popup's button: a token is spent and BonusGame0 loads.
-        scGlobalMenuController.BonusGameButtonClickedLogic(false);
-        Run("frames 2");
+        // The bonus popup's button: a token is spent and BonusGame0 loads after the fade.
+        Run("press scGlobalMenuController.BonusGameButtonClicked", "frames 120");
         Assert.Equal("BonusGame0", SceneManager.GetActiveScene().name);
         Assert.Equal(0, Data.TotalTokens);
         Assert.NotEqual("PowerupModel", Shows(Pickup("ItemPickup")));
@@ -158,8 +158,7 @@ public class BonusGameTests : GameTest
     [Fact]
     public void ARewindPutsAPickupBackWhereItWas()
     {
-        // A player who has played a level (the pause menu's title names the last level played).
-        Data.LastLevelPlayed = "LevelTutorialScene";
+        // A new player: no level played yet for the pause menu's title.
         StartBonusGame();
         Run("frames 30");
         Launch();
