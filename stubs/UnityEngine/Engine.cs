@@ -94,7 +94,8 @@ namespace UnityEngine
         }
         private static SystemLanguage LanguageOf(string lang)
         {
-            string code = string.IsNullOrEmpty(lang) || lang == "C" || lang == "POSIX" ? "en" : lang.Split('_', '.', '-')[0].ToLowerInvariant();
+            string code = string.IsNullOrEmpty(lang) ? "en" : lang.Split('_', '.', '-')[0].ToLowerInvariant();
+            if (code == "c" || code == "posix") code = "en";
             var names = new Dictionary<string, SystemLanguage>
             {
                 { "en", SystemLanguage.English }, { "fr", SystemLanguage.French }, { "de", SystemLanguage.German }, { "es", SystemLanguage.Spanish },
