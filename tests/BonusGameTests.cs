@@ -8,10 +8,6 @@ using Xunit;
 // end screen shows what was collected and the game returns to the menu.
 public class BonusGameTests : GameTest
 {
-    static scRocket Rocket { get { return Find<scRocket>(); } }
-
-    static scGameData Data { get { return scController.GameDataInstance; } }
-
     static GameObject Pickup(string name) { return GameObject.Find(name); }
 
     // What a pickup offers, by the model it shows (a copy of one of its models).
@@ -21,14 +17,6 @@ public class BonusGameTests : GameTest
             if (child.name.EndsWith("(Clone)")) return child.name.Replace("(Clone)", "");
         return null;
     }
-
-    static void AimAt(Vector3 target)
-    {
-        for (int i = 0; i < 900 && Vector3.Angle(Rocket.transform.up, target - Rocket.transform.position) > 2f; i++) Run("frames 1");
-        Assert.True(Vector3.Angle(Rocket.transform.up, target - Rocket.transform.position) <= 2f, "the ship never faced the target");
-    }
-
-    static void Launch() { Run("touch 540 960", "frames 2", "release", "frames 1"); }
 
     // Loads BonusGame0 and runs its first frame (the pickups choose what they offer in Start).
     static void StartBonusGame()

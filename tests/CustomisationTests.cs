@@ -5,8 +5,6 @@ using Xunit;
 // The ship customisation screen of the main menu (issue 13).
 public class CustomisationTests : GameTest
 {
-    static scGameData Data { get { return scController.GameDataInstance; } }
-
     static void OpenScreen()
     {
         Run("scene LevelSelect", "frames 3", "touch 500 500", "frames 2", "release", "frames 2",

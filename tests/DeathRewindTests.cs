@@ -7,17 +7,6 @@ using Xunit;
 // up to the plain planet, and from there (or from the start planet) at the death planet.
 public class DeathRewindTests : GameTest
 {
-    static scRocket Rocket { get { return Find<scRocket>(); } }
-    static scGameData Data { get { return scController.GameDataInstance; } }
-
-    static void AimAt(Vector3 target)
-    {
-        for (int i = 0; i < 900 && Vector3.Angle(Rocket.transform.up, target - Rocket.transform.position) > 2f; i++) Run("frames 1");
-        Assert.True(Vector3.Angle(Rocket.transform.up, target - Rocket.transform.position) <= 2f, "the ship never faced the target");
-    }
-
-    static void Launch() { Run("touch 540 960", "frames 2", "release", "frames 1"); }
-
     static void LandOnThePlainPlanet()
     {
         Run("scene LevelDeathScene", "frames 30");

@@ -45,6 +45,20 @@ public abstract class GameTest : IDisposable
 
     protected static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
 
+    protected static scRocket Rocket { get { return Find<scRocket>(); } }
+
+    protected static scGameData Data { get { return scController.GameDataInstance; } }
+
+    // A tap on the screen: the finger down for two frames, then released; a landed ship launches.
+    protected static void Launch() { Run("touch 540 960", "frames 2", "release", "frames 1"); }
+
+    // Runs frames until the landed ship faces the target (it turns with its planet).
+    protected static void AimAt(Vector3 target)
+    {
+        for (int i = 0; i < 900 && Vector3.Angle(Rocket.transform.up, target - Rocket.transform.position) > 2f; i++) Run("frames 1");
+        Assert.True(Vector3.Angle(Rocket.transform.up, target - Rocket.transform.position) <= 2f, "the ship never faced the target");
+    }
+
     static readonly Dictionary<FieldInfo, object> s_initialStatics = new Dictionary<FieldInfo, object>();
 
     // Static fields go back to the values their types started with (taken once, before any test ran);

@@ -6,8 +6,6 @@ using Xunit;
 // and the action menu's pause, resume, restart, quit and level select.
 public class InLevelControlTests : GameTest
 {
-    static scRocket Rocket { get { return Find<scRocket>(); } }
-
     static scActionMenu Menu { get { return Find<scActionMenu>(); } }
 
     static Transform PlainPlanet { get { return GameObject.Find("Planet").transform; } }

@@ -5,18 +5,7 @@ using Xunit;
 // Level play (issue 4): aim by the planet's turning, launch, fly under gravity, land, finish the level.
 public class LevelPlayTests : GameTest
 {
-    static scRocket Rocket { get { return Find<scRocket>(); } }
-
     static scAsteroid Planet(string name) { return GameObject.Find(name).GetComponent<scAsteroid>(); }
-
-    // Runs frames until the landed ship faces the target (it turns with its planet).
-    static void AimAt(Vector3 target)
-    {
-        for (int i = 0; i < 900 && Vector3.Angle(Rocket.transform.up, target - Rocket.transform.position) > 2f; i++) Run("frames 1");
-        Assert.True(Vector3.Angle(Rocket.transform.up, target - Rocket.transform.position) <= 2f, "the ship never faced the target");
-    }
-
-    static void Launch() { Run("touch 540 960", "frames 2", "release", "frames 1"); }
 
     // From the start planet up to the plain planet, then on to the level-end planet.
     static void FlyToEndPlanet()

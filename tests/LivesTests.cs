@@ -6,8 +6,6 @@ using Xunit;
 // Lives (issue 8): spent on each death, the wait for the refill after the last, the out-of-lives popup.
 public class LivesTests : GameTest
 {
-    static scRocket Rocket { get { return Find<scRocket>(); } }
-
     static string LivesText { get { return Find<scTotalLivesDisplay>().m_totalLives.text; } }
 
     // The time lives ran out, that many seconds ago.

@@ -6,8 +6,6 @@ using Xunit;
 // The LevelSelect scene: title, main menu, settings, zone select and level select (issue 5).
 public class MenuTests : GameTest
 {
-    static scGameData Data { get { return scController.GameDataInstance; } }
-
     // A tap on a ring item: the finger down for a frame (it stops the ring's snap), then the button's OnClick.
     static string Tap(string type, string label)
     {

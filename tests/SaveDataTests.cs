@@ -4,8 +4,6 @@ using Xunit;
 
 public class SaveDataTests : GameTest
 {
-    static scGameData Data { get { return scController.GameDataInstance; } }
-
     // The next start of the program loads the save data again from its file.
     static scGameData NextStart() { return scGameData.LoadGameDataFromFile(); }
 

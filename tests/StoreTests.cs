@@ -5,8 +5,6 @@ using Xunit;
 // The store screen of the main menu and the purchases (issue 9).
 public class StoreTests : GameTest
 {
-    static scGameData Data { get { return scController.GameDataInstance; } }
-
     static string[] StoreTitles()
     {
         return UnityEngine.Object.FindObjectsOfType<scStoreProduct>().Select(p => p.m_titleText.text).ToArray();
