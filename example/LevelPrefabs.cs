@@ -135,22 +135,8 @@ public static class LevelPrefabs
         menu.m_skipLevelSkipText = SceneKit.Label("SkipLevelName", skipPanel.transform);
         skip.SetActive(false);
 
-        GameObject award = SceneKit.Make("AwardPrizesPopup", parent, typeof(Animator));
-        scAwardPrizesPopup prizes = award.AddComponent<scAwardPrizesPopup>();
-        prizes.m_popupAnimator = award.GetComponent<Animator>();
-        prizes.m_titleText = SceneKit.Label("AwardTitle", award.transform);
-        prizes.m_messageText = SceneKit.Label("AwardMessage", award.transform);
-        SceneKit.FillComponent(prizes);
-        award.SetActive(false);
-        menu.m_awardPrizesPopup = prizes;
-
-        GameObject offer = SceneKit.Make("FreePowerupsPopup", parent, typeof(Animator));
-        scSpecialOfferPopupController window = offer.AddComponent<scSpecialOfferPopupController>();
-        window.m_popupAnimator = offer.GetComponent<Animator>();
-        window.m_specialOfferContent = SceneKit.Make("SpecialOfferContent", offer.transform);
-        window.m_freePowerupsContent = SceneKit.Make("FreePowerupsContent", offer.transform);
-        offer.SetActive(false);
-        menu.m_freePowerupWindow = window;
+        menu.m_awardPrizesPopup = MenuScene.BuildAwardPrizesPopup(parent);
+        menu.m_freePowerupWindow = MenuScene.BuildSpecialOfferPopup(parent);
     }
 
     // A power-up pack of the action menu's store panel. Its title is one line in a 300 x 40 box and
@@ -170,19 +156,11 @@ public static class LevelPrefabs
         return product;
     }
 
+    // The prefab the action menu instantiates: a root holding the same popup the menu scene has.
     static GameObject BuildOutOfLivesPopup()
     {
         GameObject root = SceneKit.Make("OutOfLivesPopup", null);
-        GameObject popupGo = SceneKit.Make("Popup", root.transform, typeof(Animator));
-        scOutOfLifePopup popup = popupGo.AddComponent<scOutOfLifePopup>();
-        popup.m_popupAnimator = popupGo.GetComponent<Animator>();
-        popup.m_heartFillImages = new Image[5];
-        for (int i = 0; i < popup.m_heartFillImages.Length; i++)
-            popup.m_heartFillImages[i] = SceneKit.Add<Image>("Heart" + i, popupGo.transform);
-        popup.m_timeRemainingText = SceneKit.Label("TimeRemaining", popupGo.transform);
-        popup.m_timeRemainingText2 = SceneKit.Label("TimeRemaining2", popupGo.transform);
-        popup.m_iapPriceText = SceneKit.Label("UnlimitedLivesPrice", popupGo.transform);
-        popupGo.SetActive(false);
+        MenuScene.BuildOutOfLivesPopup(root.transform);
         return root;
     }
 

@@ -203,7 +203,7 @@ public static class MenuScene
 
     // ---- popups ----
 
-    static scSpecialOfferPopupController BuildSpecialOfferPopup(Transform parent)
+    public static scSpecialOfferPopupController BuildSpecialOfferPopup(Transform parent)
     {
         var popup = SceneKit.Add<scSpecialOfferPopupController>("SpecialOfferPopup", parent);
         popup.m_popupAnimator = popup.gameObject.AddComponent<Animator>();
@@ -213,7 +213,7 @@ public static class MenuScene
         return popup;
     }
 
-    static scAwardPrizesPopup BuildAwardPrizesPopup(Transform parent)
+    public static scAwardPrizesPopup BuildAwardPrizesPopup(Transform parent)
     {
         var popup = SceneKit.Add<scAwardPrizesPopup>("AwardPrizesPopup", parent);
         popup.m_popupAnimator = popup.gameObject.AddComponent<Animator>();
