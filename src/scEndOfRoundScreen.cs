@@ -7,6 +7,6 @@ public class scEndOfRoundScreen : MonoBehaviour
 	/// </summary>
 	public static string GetAnalyticsEventNameCurrentLevel(int level, int zone)
 	{
-		return "Level_" + zone + "_" + level;
+		return "Level_" + zone + "_" + (level + 1);
 	}
 }

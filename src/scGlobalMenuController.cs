@@ -935,10 +935,10 @@ public class scGlobalMenuController : MonoBehaviour
         for (int i = 0; i < allzones.Count; ++i)
         {
             scZoneData zone = allzones[i];
-            // A zone counts when it is flagged unlocked or when the total stars strictly exceed
-            // its requirement. Equal counts do not qualify by stars alone.
+            // A zone counts when it is flagged unlocked or when the total stars reach its
+            // requirement.
             if (zone.ZoneUnlocked ||
-                scController.GameDataInstance.TotalStarsCollected > zone.RequiredStarCount)
+                scController.GameDataInstance.TotalStarsCollected >= zone.RequiredStarCount)
             {
                 // Save ID 1 is never announced. The notified flag is set before the popup, so each
                 // zone is announced once.

@@ -78,13 +78,13 @@ public class scZoneSelectController : scMenuController
     }
 
     /// <summary>
-    /// A zone is open once flagged unlocked, or when the stars collected are more than it requires
+    /// A zone is open once flagged unlocked, or when the stars collected reach what it requires
     /// and it isn't locked from the build.
     /// </summary>
     public static bool ZoneIsUnlocked(scZoneData zone)
     {
         return zone.ZoneUnlocked ||
-               (!zone.ZoneLockedFromBuild && scController.GameDataInstance.TotalStarsCollected > zone.RequiredStarCount);
+               (!zone.ZoneLockedFromBuild && scController.GameDataInstance.TotalStarsCollected >= zone.RequiredStarCount);
     }
 
     /// <summary>
@@ -115,7 +115,8 @@ public class scZoneSelectController : scMenuController
 
     /// <summary>
     /// Stops this ring and hands input to the zone's level select. The zone is remembered so that a
-    /// level's level select button comes back to it.
+    /// level's level select button comes back to it, and as the last zone played, saved with the
+    /// level's first save, for Continue.
     /// </summary>
     private void OpenLevelSelect(scZoneData zone, bool playSound)
     {
@@ -123,6 +124,7 @@ public class scZoneSelectController : scMenuController
         enabled = false;
 
         m_controller.SetLastSelectedZoneOnMenu(zone.ZoneNumber - 1);
+        scController.GameDataInstance.LastZonePlayed = zone.ZoneSaveID;
 
         m_levelSelectController.ZoneData = zone;
         m_levelSelectController.ZoneSelectController = this;

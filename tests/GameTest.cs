@@ -18,6 +18,12 @@ public abstract class GameTest : IDisposable
     protected GameTest()
     {
         Debug.enabled = false;
+        Restart();
+    }
+
+    // A fresh start of the game on the same save folder, as after quitting it.
+    protected void Restart()
+    {
         EngineHost.Reset();
         Application.persistentDataPath = m_dataPath;
         ResetStatics(typeof(scController).Assembly);

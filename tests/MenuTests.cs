@@ -48,6 +48,22 @@ public class MenuTests : GameTest
     }
 
     [Fact]
+    public void ContinueAfterARestartPlaysTheLastLevelOfTheZoneChosen()
+    {
+        Run("scene LevelSelect", "frames 3", "press scGlobalMenuController.ChangeToZoneSelect", "frames 30");
+        Tap("scZoneSelectController", "1");
+        Run("frames 30");
+        Tap("scLevelSelectController", "1 - 1");
+        Run("frames 90");
+        Assert.Equal("LevelTutorialScene", SceneManager.GetActiveScene().name);
+
+        Restart();
+        Run("scene LevelSelect", "frames 3", "touch 500 500", "frames 2", "release", "frames 2",
+            "press scGlobalMenuController.ContinueButtonPressed", "frames 90");
+        Assert.Equal("LevelTutorialScene", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
     public void VolumesStepWithinZeroToTenAndTheMusicFollows()
     {
         Run("scene LevelSelect", "frames 3", "touch 500 500", "frames 2", "release", "frames 2",
@@ -71,7 +87,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void ZonesOpenOnMoreStarsThanRequiredAndAreAnnouncedOnce()
+    public void ZonesOpenAtTheStarsRequiredAndAreAnnouncedOnce()
     {
         // A new player: zone 1 (save ID 1) is open and never announced.
         Run("scene LevelSelect", "frames 3", "press scGlobalMenuController.ChangeToZoneSelect", "frames 2");
@@ -79,13 +95,13 @@ public class MenuTests : GameTest
         Assert.Equal("MenuZoneLocked", ZoneItem(2).PrefabName);
         Assert.Null(Find<scZoneUnlockedPopupController>());
 
-        // Exactly the stars zone 2 requires: still locked.
-        Data.TotalStarsCollected = 10;
+        // One star short of what zone 2 requires: still locked.
+        Data.TotalStarsCollected = 9;
         Run("scene LevelSelect", "frames 3", "press scGlobalMenuController.ChangeToZoneSelect", "frames 2");
         Assert.Equal("MenuZoneLocked", ZoneItem(2).PrefabName);
         Assert.Null(Find<scZoneUnlockedPopupController>());
 
-        Data.TotalStarsCollected = 11;
+        Data.TotalStarsCollected = 10;
         string shown = Run("scene LevelSelect", "frames 3", "press scGlobalMenuController.ChangeToZoneSelect", "frames 2", "show");
         Assert.Equal("MenuZone", ZoneItem(2).PrefabName);
         Assert.Contains("text UnlockedZoneNumber: 2", shown);
