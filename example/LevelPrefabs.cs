@@ -100,9 +100,9 @@ public static class LevelPrefabs
         menu.m_tracerProduct1ID = "6predictors";
         menu.m_levelTitleText = SceneKit.Label("LevelTitle", menuGo.transform);
         menu.m_retryButton = SceneKit.Make("RetryButton", menuGo.transform, typeof(Button));
-        menu.m_retyText = SceneKit.Label("RetryText", menu.m_retryButton.transform, "Retry");
+        menu.m_retyText = SceneKit.Label("RetryText", menu.m_retryButton.transform, localisationID: "LABEL_RETRY");
         menu.m_continueButton = SceneKit.Make("ContinueButton", menuGo.transform, typeof(Button));
-        menu.m_continueText = SceneKit.Label("ContinueText", menu.m_continueButton.transform, "Continue");
+        menu.m_continueText = SceneKit.Label("ContinueText", menu.m_continueButton.transform, localisationID: "LABEL_CONTINUE");
         // The challenge panel holds its text and icon, so they hide with it.
         menu.m_challengePanel = SceneKit.Make("ChallengePanel", menuGo.transform, typeof(Animator));
         menu.m_challengeAnimator = menu.m_challengePanel.GetComponent<Animator>();

@@ -118,11 +118,11 @@ public static class MenuScene
         Transform settings = SceneKit.Make("Settings", canvas).transform;
         menu.m_backgroundMusicVolume = SceneKit.Label("MusicVolume", settings);
         menu.m_sfxVolume = SceneKit.Label("EffectsVolume", settings);
-        menu.m_qualityTextHigh = SceneKit.Label("QualityHigh", settings, "High");
-        menu.m_qualityTextLow = SceneKit.Label("QualityLow", settings, "Low");
+        menu.m_qualityTextHigh = SceneKit.Label("QualityHigh", settings, localisationID: "LABEL_QUALITYHIGH");
+        menu.m_qualityTextLow = SceneKit.Label("QualityLow", settings, localisationID: "LABEL_QUALITYLOW");
 
         // Main menu pieces.
-        menu.m_newCustomisationsUnlocked = SceneKit.Label("NewUnlocksBadge", canvas, "New").gameObject;
+        menu.m_newCustomisationsUnlocked = SceneKit.Label("NewUnlocksBadge", canvas, localisationID: "LABEL_NEW").gameObject;
         menu.m_planetTapAnimator = SceneKit.Add<Animator>("Planet", canvas);
         var lives = SceneKit.Add<scTotalLivesDisplay>("LivesDisplay", canvas);
         lives.m_totalLives = SceneKit.Label("LivesCount", lives.transform);

@@ -24,10 +24,16 @@ public static class SceneKit
         return Make(name, parent).AddComponent<T>();
     }
 
-    public static Text Label(string name, Transform parent, string text = "")
+    // A label as the scene holds it. A fixed one names its row of Localisations.csv: its UI_LocalisationText,
+    // whose ID is set here while the scene's Awake is held back (as a serialised field is), shows that row in
+    // the machine's language. One the code fills gets a UI_FontChanger, for the language's font; one given
+    // its text (a stand-in for an image) gets neither.
+    public static Text Label(string name, Transform parent, string text = "", string localisationID = null)
     {
         Text label = Add<Text>(name, parent);
         label.text = text;
+        if (localisationID != null) label.gameObject.AddComponent<UI_LocalisationText>().m_localisationID = localisationID;
+        else if (text == "") label.gameObject.AddComponent<UI_FontChanger>();
         return label;
     }
 
@@ -56,6 +62,7 @@ public static class SceneKit
         if (type == typeof(GameObject)) return Make(name, parent);
         if (type == typeof(Transform)) return Make(name, parent).transform;
         if (type == typeof(RectTransform)) return Make(name, parent).AddComponent<RectTransform>();
+        if (type == typeof(Text)) return Label(name, parent);
         if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract)
         {
             if (type == typeof(scController)) return null;

@@ -57,6 +57,14 @@ public class LocalisationTests : GameTest
     }
 
     [Fact]
+    public void SceneLabelsShowTheirRowAndTheLanguagesFont()
+    {
+        Application.systemLanguage = SystemLanguage.French;
+        Assert.Contains("text QualityHigh: Haute", Run("scene LevelSelect", "frames 2", "show"));
+        Assert.Equal("FrenchFont", Find<scGlobalMenuController>().m_frontInstructionText.font.name);
+    }
+
+    [Fact]
     public void FontChangerKeepsTheFontInEnglish()
     {
         LocalisationSystem.Instance.GetText("TITLE_BEGIN");
