@@ -145,6 +145,7 @@ public static class LevelPrefabs
     static scStoreProduct Product(string name, Transform parent, out UI_AutoTextFormatter titleFormatter)
     {
         scStoreProduct product = SceneKit.Add<scStoreProduct>(name, parent);
+        product.m_menuItemPurchaser = product.gameObject.AddComponent<scMenuItemPurchaser>();
         product.m_titleText = SceneKit.Label("Title", product.transform);
         product.m_titleText.fontSize = 24;
         product.m_titleText.horizontalOverflow = HorizontalWrapMode.Overflow;
