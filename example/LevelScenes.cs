@@ -194,7 +194,8 @@ public static class LevelScenes
     }
 
     // What "show" prints of a level, since nothing renders here: the rocket (where, facing, landed on
-    // what, its sound), the camera, each planet's turn and each laser's beam.
+    // what, its sound, its ship, trail and colour), the camera, each planet's turn, each formatted
+    // label and each laser's beam.
     public static void Show(System.IO.TextWriter output)
     {
         scRocket rocket = Object.FindObjectOfType<scRocket>();
@@ -204,7 +205,9 @@ public static class LevelScenes
             output.WriteLine("rocket: at " + Xy(rocket.transform.position) + " facing " + Xy(rocket.transform.up)
                 + (rocket.getIsAttached() && on != null ? " landed on " + on.name : " flying") + (rocket.BoostActive ? " boosting" : "")
                 + ", sound " + (rocket.m_audioSource.clip == null ? "none" : rocket.m_audioSource.clip.name)
-                + (rocket.m_audioSource.isPlaying ? " playing" : ""));
+                + (rocket.m_audioSource.isPlaying ? " playing" : "")
+                + ", ship " + rocket.m_shipModel.name.Replace("(Clone)", "") + ", trail " + rocket.m_trail.name.Replace("(Clone)", "")
+                + ", colour " + rocket.m_shipModel.GetComponent<scRocketCustomisationLinks>().m_renderer.material.name);
         }
         scTrajectoryPredictor predictor = Object.FindObjectOfType<scTrajectoryPredictor>();
         LineRenderer path = predictor == null ? null : predictor.GetComponent<LineRenderer>();
@@ -217,9 +220,11 @@ public static class LevelScenes
             output.WriteLine("pickup " + pickup.name + ": at " + Xy(pickup.transform.position) + PickupModel(pickup));
         foreach (Text label in Object.FindObjectsOfType<Text>())
         {
+            // The formatter sits on the label itself (a pack's title) or on its parent (a level's number).
             UI_AutoTextFormatter formatter = label.GetComponent<UI_AutoTextFormatter>();
+            if (formatter == null && label.transform.parent != null) formatter = label.transform.parent.GetComponent<UI_AutoTextFormatter>();
             if (formatter != null)
-                output.WriteLine("formatted label " + label.transform.parent.name + "/" + label.name + ": x " + F(label.transform.localPosition.x, "0.0")
+                output.WriteLine("formatted label " + label.transform.parent.name + "/" + label.name + ": " + label.text + ", x " + F(label.transform.localPosition.x, "0.0")
                     + (formatter.enabled ? "" : ", formatter off"));
         }
         foreach (scLazer laser in Object.FindObjectsOfType<scLazer>())
