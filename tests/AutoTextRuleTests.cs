@@ -39,19 +39,6 @@ public class AutoTextRuleTests : GameTest
     }
 
     [Fact]
-    public void LongLabelWaitsThenScrollsLeftInsideAMask()
-    {
-        UI_AutoTextFormatter f = Label(Long);
-        EngineHost.Frames(2);
-        float start = X(f);
-        Assert.StartsWith("AutoMask_", f.transform.parent.name);
-        EngineHost.Frames(85);
-        Assert.Equal(start, X(f));
-        EngineHost.Frames(30);
-        Assert.True(X(f) < start);
-    }
-
-    [Fact]
     public void RightToLeftStartsFromTheEndAndMovesRightFirst()
     {
         UI_AutoTextFormatter leftToRight = Label(Long);

@@ -53,9 +53,10 @@ public class LivesTests : GameTest
         Assert.Equal("$0.99", popup.m_iapPriceText.text);
         Assert.Equal("LevelDeathScene", SceneManager.GetActiveScene().name);
 
-        // Half the wait gone: hearts half full. The wait over: five lives back, the count shown, the popup closes.
+        // Half the wait gone: no life yet, hearts half full. The wait over: five lives back, the count shown, the popup closes.
         LivesRanOut(scController.LIFE_RECHARGE_TIME / 2);
         Run("frames 1");
+        Assert.Equal(0, data.TotalLives);
         Assert.Equal(0.5f, popup.m_heartFillImages[0].fillAmount, 2);
         Assert.StartsWith("9:5", popup.m_timeRemainingText.text);
         LivesRanOut(scController.LIFE_RECHARGE_TIME + 1);
@@ -96,17 +97,6 @@ public class LivesTests : GameTest
         Run("press scCancelLaunch.pauseGame", "press scCancelLaunch.quitPressed", "frames 2");
         Assert.True(Find<scController>().getIsDead());
         Assert.Equal(3, data.TotalLives);
-    }
-
-    [Fact]
-    public void TheRefillWaitsForItsTime()
-    {
-        scGameData data = scController.GameDataInstance;
-        data.TotalLives = 0;
-        LivesRanOut(scController.LIFE_RECHARGE_TIME - 100);
-        Run("scene Level1_3Scene", "frames 30");
-        Assert.Equal(0, data.TotalLives);
-        Assert.StartsWith("1:", LivesText);
     }
 
     // Refill now: the ad gives LIFE_RECHARGE_AMOUNT lives once, however often it is pressed, until the

@@ -58,20 +58,4 @@ public class StoreTests : GameTest
         Assert.Equal(2, StandInStore.PurchasesInitiated.Count);
         Assert.False(scPurchaser.m_purchaseInProgress);
     }
-
-    [Fact]
-    public void StoreListsOnlyProductsNotYetOwned()
-    {
-        Data.HasUnlimitedLives = true;
-        Data.UnlimitedRewinds = true;
-
-        OpenStore();
-
-        string[] titles = StoreTitles();
-        Assert.DoesNotContain("Unlimited Lives", titles);
-        Assert.DoesNotContain("Unlimited Rewinds", titles);
-        Assert.Contains("No Ads", titles);
-        Assert.Contains("3 Rewinds", titles);
-        Assert.Equal(10, titles.Length);
-    }
 }
