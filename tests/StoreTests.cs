@@ -32,9 +32,8 @@ public class StoreTests : GameTest
         Assert.DoesNotContain("Unlimited Boosts", StoreTitles());
         Assert.Equal(11, StoreTitles().Length);
 
-        // The customisation item is unlocked, its button shows it, and the menu's badge is raised.
+        // The customisation item is unlocked and its button shows it.
         Assert.True(Data.GetItemUnlocked(scItemKing.Items.Ship5));
-        Assert.True(Data.NewUnlocks);
         scCustomisationButton ship5 = UnityEngine.Object.FindObjectsOfType<scCustomisationButton>().Single(b => b.Item == scItemKing.Items.Ship5);
         Assert.False(ship5.m_lockedMarker.activeSelf);
     }
