@@ -148,10 +148,7 @@ public class BonusGameTests : GameTest
     {
         // A new player: no level played yet for the pause menu's title.
         StartBonusGame();
-        Run("frames 30");
-        Launch();
-        Run("frames 90");
-        Assert.Equal("Planet", Rocket.getAttachedAsteroid().name);
+        LandOnThePlainPlanet();
         AimAt(LevelScenes.EndPlanetPos);
 
         // Launched toward the level-end planet, the lives pickup flies to the ship; a rewind from the

@@ -7,27 +7,10 @@ using Xunit;
 // up to the plain planet, and from there (or from the start planet) at the death planet.
 public class DeathRewindTests : GameTest
 {
-    static void LandOnThePlainPlanet()
-    {
-        Run("scene LevelDeathScene", "frames 30");
-        Launch();
-        Run("frames 90");
-        Assert.Equal("Planet", Rocket.getAttachedAsteroid().name);
-    }
-
-    // Launches at the death planet and runs frames until the crash.
-    static void Crash()
-    {
-        AimAt(LevelScenes.DeathPlanetPos);
-        Launch();
-        scController controller = Find<scController>();
-        for (int i = 0; i < 240 && !controller.getIsDead(); i++) Run("frames 1");
-        Assert.True(controller.getIsDead(), "the ship never crashed");
-    }
-
     [Fact]
     public void ACrashOpensTheMenuAsDiedAndARewindPutsTheShipBackWithItsLives()
     {
+        Run("scene LevelDeathScene");
         LandOnThePlainPlanet();
         scRocket rocket = Rocket;
         Crash();

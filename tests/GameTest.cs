@@ -59,6 +59,25 @@ public abstract class GameTest : IDisposable
         Assert.True(Vector3.Angle(Rocket.transform.up, target - Rocket.transform.position) <= 2f, "the ship never faced the target");
     }
 
+    // From a level scene's start planet: a launch once the camera has panned to it goes up to the plain planet.
+    protected static void LandOnThePlainPlanet()
+    {
+        Run("frames 30");
+        Launch();
+        Run("frames 90");
+        Assert.Equal("Planet", Rocket.getAttachedAsteroid().name);
+    }
+
+    // In LevelDeathScene: launches at the death planet and runs frames until the crash.
+    protected static void Crash()
+    {
+        AimAt(LevelScenes.DeathPlanetPos);
+        Launch();
+        scController controller = Find<scController>();
+        for (int i = 0; i < 240 && !controller.getIsDead(); i++) Run("frames 1");
+        Assert.True(controller.getIsDead(), "the ship never crashed");
+    }
+
     static readonly Dictionary<FieldInfo, object> s_initialStatics = new Dictionary<FieldInfo, object>();
 
     // Static fields go back to the values their types started with (taken once, before any test ran);

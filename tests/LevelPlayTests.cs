@@ -10,10 +10,7 @@ public class LevelPlayTests : GameTest
     // From the start planet up to the plain planet, then on to the level-end planet.
     static void FlyToEndPlanet()
     {
-        Run("frames 30");
-        Launch();
-        Run("frames 90");
-        Assert.Equal("Planet", Rocket.getAttachedAsteroid().name);
+        LandOnThePlainPlanet();
         AimAt(LevelScenes.EndPlanetPos);
         Launch();
         Run("frames 90");

@@ -1,5 +1,4 @@
 using System;
-using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -14,16 +13,6 @@ public class LivesTests : GameTest
         scController.GameDataInstance.SetProfileDateTime(scGameData.LIVES_EMPTY_TIME, DateTime.Now.AddSeconds(-secondsAgo));
     }
 
-    // Launches into LevelDeathScene's death planet once the turning start planet faces it.
-    static void CrashIntoTheDeathPlanet()
-    {
-        for (int i = 0; i < 900 && Vector3.Angle(Rocket.transform.up, LevelScenes.DeathPlanetPos - Rocket.transform.position) > 2f; i++) Run("frames 1");
-        Run("touch 540 960", "frames 2", "release");
-        for (int i = 0; i < 120 && !Find<scController>().getIsDead(); i++) Run("frames 1");
-        Assert.True(Find<scController>().getIsDead(), "the ship crashed");
-        Run("frames 1");
-    }
-
     [Fact]
     public void RunningOutOfLivesThenTheRefillWhenTheWaitIsOver()
     {
@@ -33,14 +22,14 @@ public class LivesTests : GameTest
 
         Run("scene LevelDeathScene", "frames 1");
         Assert.Equal("2", LivesText);
-        CrashIntoTheDeathPlanet();
+        Crash();
         Assert.Equal(1, data.TotalLives);
         Assert.Equal("1", LivesText);
 
         // Retry: the level again after the fade, no second life for the same death.
         Run("press scCancelLaunch.restartLevel", "frames 70");
         Assert.Equal(1, data.TotalLives);
-        CrashIntoTheDeathPlanet();
+        Crash();
         Assert.Equal(0, data.TotalLives);
         Assert.StartsWith("19:", LivesText);
         Assert.True((DateTime.Now - data.GetProfileDateTime(scGameData.LIVES_EMPTY_TIME)).TotalSeconds < 60);
@@ -74,8 +63,8 @@ public class LivesTests : GameTest
         scGameData data = scController.GameDataInstance;
         data.TotalLives = 1;
         data.SetProfileBoolAndSave(scGameData.REWIND_TUTORIAL_COMPLETED, true);
-        Run("scene LevelTutorialScene", "frames 30", "touch 540 960", "frames 2", "release", "frames 90");
-        Assert.True(Rocket.getIsAttached());
+        Run("scene LevelTutorialScene");
+        LandOnThePlainPlanet();
         Find<scController>().death(true);
         Run("frames 1");
         Assert.StartsWith("19:", LivesText);
