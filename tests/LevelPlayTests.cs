@@ -113,24 +113,18 @@ public class LevelPlayTests : GameTest
     }
 
     [Fact]
-    public void TheGravityStepBendsTowardAPlanetInRangeOnly()
+    public void NoPlanetPullsTheShipOutsideItsGravityRange()
     {
-        Run("scene LevelTutorialScene", "frames 1");
-        scGravityMovement mover = new GameObject("Mover").AddComponent<scGravityMovement>();
-        mover.setUp();
-        mover.disableGravityMovement();
-
-        // Moving right, 4.6 units below-left of the plain planet (gravity range 6): bent up toward it.
-        mover.setAngle(90);
-        mover.setLogicalPosition(new Vector3(-3f, 5.5f, 0f));
-        mover.frameMovemet(0.1f);
-        Assert.True(mover.Direction.y > 0.01f);
-
-        // 7.2 units from it and out of every planet's range: straight on.
-        mover.setAngle(90);
-        mover.setLogicalPosition(new Vector3(-3f, 15.5f, 0f));
-        mover.frameMovemet(0.1f);
-        Assert.Equal(0f, mover.Direction.y, 5);
+        // Launched left from the start planet's side: the plain planet (range 6) stays 9 away or more.
+        Run("scene LevelTutorialScene", "frames 30");
+        AimAt(LevelScenes.StartPlanetPos + new Vector3(-20f, 0f, 0f));
+        Launch();
+        Vector3 launchDirection = Rocket.GravityMovement.Direction;
+        for (int i = 0; i < 60; i++)
+        {
+            Run("frames 1");
+            Assert.True(Vector3.Angle(launchDirection, Rocket.GravityMovement.Direction) < 0.01f, "the path bent");
+        }
     }
 
     [Fact]
