@@ -2,7 +2,6 @@
 // named in Resources/Levels/*.json gets one simple layout (the rocket on a turning start planet, a plain
 // planet straight above it, the level-end planet to the right of that one); a few scenes add what their
 // level is about. Nothing of the game's logic is here: objects, components and inspector fields only.
-using System.Collections.Generic;
 using SimpleJSON;
 using UnityEngine;
 using UnityEngine.UI;
@@ -24,28 +23,15 @@ public static class LevelScenes
 
     public static void Register()
     {
-        foreach (KeyValuePair<string, string> level in LevelsAndChallenges())
+        // Each level scene of the zones' level files, with its challenge (empty for none).
+        foreach (JSONNode level in SceneKit.LevelEntries())
         {
-            string scene = level.Key;
-            string challenge = level.Value;
+            string scene = level["LevelScene"];
+            string challenge = (string)level["Challenge"] ?? "";
             EngineHost.RegisterScene(scene, () => BuildLevel(scene, challenge));
         }
         EngineHost.RegisterScene("BonusGame0", BuildBonusGame);
         LevelPrefabs.Register();
-    }
-
-    // Each level scene of the zones' level files, with its challenge (empty for none).
-    public static Dictionary<string, string> LevelsAndChallenges()
-    {
-        var levels = new Dictionary<string, string>();
-        JSONArray zones = JSON.Parse(((TextAsset)Resources.Load("Zones")).text)["Zones"].AsArray;
-        for (int z = 0; z < zones.Count; z++)
-        {
-            JSONArray entries = JSON.Parse(((TextAsset)Resources.Load("Levels/" + (string)zones[z]["ZoneJson"])).text)["Levels"].AsArray;
-            for (int i = 0; i < entries.Count; i++)
-                levels[(string)entries[i]["LevelScene"]] = (string)entries[i]["Challenge"] ?? "";
-        }
-        return levels;
     }
 
     static void BuildLevel(string scene, string challenge)

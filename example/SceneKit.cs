@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using SimpleJSON;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -77,5 +78,17 @@ public static class SceneKit
             return asset;
         }
         return null;
+    }
+
+    // Each level entry of the zones' level files (Zones.json, then Levels/<ZoneJson>.json), in file order.
+    public static IEnumerable<JSONNode> LevelEntries()
+    {
+        JSONArray zones = JSON.Parse(((TextAsset)Resources.Load("Zones")).text)["Zones"].AsArray;
+        for (int z = 0; z < zones.Count; z++)
+        {
+            JSONArray entries = JSON.Parse(((TextAsset)Resources.Load("Levels/" + (string)zones[z]["ZoneJson"])).text)["Levels"].AsArray;
+            for (int i = 0; i < entries.Count; i++)
+                yield return entries[i];
+        }
     }
 }
