@@ -1,9 +1,8 @@
 // The prefabs a level loads by name, as the Unity editor's prefab assets would hold them: the level UI,
-// the trajectory predictor, the hold ring, the ship models and trails of scItemKing's resource names,
-// and the level select's custom planets named in the level files. (The ship materials need no prefab:
-// scRocket loads them as Material, which Resources gives as a blank placeholder.)
+// the trajectory predictor, the hold ring, the ship models and trails of scItemKing's resource names.
+// (The ship materials need no prefab: scRocket loads them as Material, which Resources gives as a blank
+// placeholder.)
 using System;
-using SimpleJSON;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -33,9 +32,6 @@ public static class LevelPrefabs
             }
         }
 
-        foreach (string model in UnlockedModels())
-            EngineHost.RegisterPrefab("CustomLevelPlanets/" + model, () => SceneKit.Make(model, null, typeof(MeshRenderer)));
-
         // Clips are assets: what the action menu's clips leave behind on its Image, which
         // scTurnOffAnimatorWhenImageAlpha0 reads to turn the Animator off once the menu is out.
         Animator.RegisterStateEnd("ActionMenu_In", a => SetImageAlpha(a, 1f));
@@ -49,22 +45,6 @@ public static class LevelPrefabs
         Color color = image.color;
         color.a = alpha;
         image.color = color;
-    }
-
-    static System.Collections.Generic.IEnumerable<string> UnlockedModels()
-    {
-        var models = new System.Collections.Generic.HashSet<string>();
-        JSONArray zones = JSON.Parse(((TextAsset)Resources.Load("Zones")).text)["Zones"].AsArray;
-        for (int z = 0; z < zones.Count; z++)
-        {
-            JSONArray entries = JSON.Parse(((TextAsset)Resources.Load("Levels/" + (string)zones[z]["ZoneJson"])).text)["Levels"].AsArray;
-            for (int i = 0; i < entries.Count; i++)
-            {
-                string model = entries[i]["UnlockedModel"];
-                if (!string.IsNullOrEmpty(model)) models.Add(model);
-            }
-        }
-        return models;
     }
 
     // The level's UI: scCancelLaunch with its action menu (which is also the pause menu it shows), the

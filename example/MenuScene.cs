@@ -2,7 +2,6 @@
 // and its prefabs (MenuPoint, MenuLevel, MenuZoneU, MenuZoneLocked, the store's product and the
 // customisation screen's button), as the Unity editor's assets would hold them: objects, components and
 // inspector fields only. What a button does, the game's classes do.
-using System.Collections.Generic;
 using SimpleJSON;
 using UnityEngine;
 using UnityEngine.UI;
@@ -24,10 +23,10 @@ public static class MenuScene
         EngineHost.RegisterPrefab(CUSTOMISATION_BUTTON_PREFAB, BuildCustomisationButton);
 
         // The planets some levels show on the level select in place of the plain one (UnlockedModel).
-        foreach (string model in UnlockedModelsOfLevels())
+        foreach (JSONNode level in SceneKit.LevelEntries())
         {
-            string name = model;
-            EngineHost.RegisterPrefab("CustomLevelPlanets/" + name, () => SceneKit.Make(name, null));
+            string model = level["UnlockedModel"];
+            if (!string.IsNullOrEmpty(model)) EngineHost.RegisterPrefab("CustomLevelPlanets/" + model, () => SceneKit.Make(model, null));
         }
 
         HideWhenPlayed("ZoneUnlockedOut");
@@ -49,22 +48,6 @@ public static class MenuScene
     static void HideWhenPlayed(string state)
     {
         Animator.RegisterStateEnd(state, animator => animator.gameObject.SetActive(false));
-    }
-
-    static List<string> UnlockedModelsOfLevels()
-    {
-        var models = new List<string>();
-        JSONArray zones = JSON.Parse(((TextAsset)Resources.Load("Zones")).text)["Zones"].AsArray;
-        for (int z = 0; z < zones.Count; z++)
-        {
-            JSONArray levels = JSON.Parse(((TextAsset)Resources.Load("Levels/" + (string)zones[z]["ZoneJson"])).text)["Levels"].AsArray;
-            for (int l = 0; l < levels.Count; l++)
-            {
-                string model = levels[l]["UnlockedModel"];
-                if (!string.IsNullOrEmpty(model) && !models.Contains(model)) models.Add(model);
-            }
-        }
-        return models;
     }
 
     static void BuildLevelSelect()
