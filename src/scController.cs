@@ -75,7 +75,8 @@ public class scController : MonoBehaviour
             {
                 s_gameData = scGameData.LoadGameDataFromFile();
 
-                JSONArray zones = LoadJsonArray("Zones", "Zones");
+                TextAsset zonesFile = (TextAsset)Resources.Load("Zones");
+                JSONArray zones = JSON.Parse(zonesFile.text)["Zones"].AsArray;
                 for (int i = 0; i < zones.Count; i++)
                 {
                     JSONNode node = zones[i];
@@ -106,9 +107,9 @@ public class scController : MonoBehaviour
                 s_levelToZoneMapping = new Dictionary<string, int>();
                 foreach (scZoneData zone in GameDataInstance.GetAllZoneData())
                 {
-                    foreach (scJSONLevelData level in LoadLevelsOfZone(zone.JsonLevelFile))
+                    foreach (string scene in scGlobalMenuController.GetLevelOrderForZone(zone.JsonLevelFile))
                     {
-                        s_levelToZoneMapping[level.Scene] = zone.ZoneNumber;
+                        s_levelToZoneMapping[scene] = zone.ZoneNumber;
                     }
                 }
             }
@@ -184,11 +185,6 @@ public class scController : MonoBehaviour
     /// </summary>
     private void OnSceneStart()
     {
-        //--After the save data was deleted (the menu's DeleteDataPressed) a new player starts
-        if (scProfileData.DataDeleted)
-        {
-            s_gameData = null;
-        }
         s_isDead = false;
         s_levelCompleted = false;
         s_levelChangeRequested = false;
@@ -212,14 +208,8 @@ public class scController : MonoBehaviour
 
         if (!s_levelOrder.Contains(scene))
         {
-            List<string> levelOrder = new List<string>();
             ClearLevelData();
-            foreach (scJSONLevelData level in LoadLevelsOfZone(zone.JsonLevelFile))
-            {
-                AddLevelData(level.Scene, level);
-                levelOrder.Add(level.Scene);
-            }
-            SetLevelOrder(levelOrder);
+            SetLevelOrder(scGlobalMenuController.GetLevelOrderForZone(zone.JsonLevelFile));
         }
 
         setLevel(s_levelOrder.IndexOf(scene));
@@ -492,29 +482,4 @@ public class scController : MonoBehaviour
     }
 
     #endregion
-
-    /// <summary>
-    /// The levels of Resources/Levels/&lt;levelFile&gt;.json, in file order.
-    /// </summary>
-    private static List<scJSONLevelData> LoadLevelsOfZone(string levelFile)
-    {
-        List<scJSONLevelData> levels = new List<scJSONLevelData>();
-        JSONArray entries = LoadJsonArray("Levels/" + levelFile, "Levels");
-        for (int i = 0; i < entries.Count; i++)
-        {
-            scJSONLevelData data = new scJSONLevelData();
-            data.Level = entries[i]["LevelName"];
-            data.Scene = entries[i]["LevelScene"];
-            data.BackgroudMusic = entries[i]["BackgroundMusic"];
-            data.Challenge = entries[i]["Challenge"];
-            levels.Add(data);
-        }
-        return levels;
-    }
-
-    private static JSONArray LoadJsonArray(string resource, string key)
-    {
-        TextAsset file = (TextAsset)Resources.Load(resource);
-        return JSON.Parse(file.text)[key].AsArray;
-    }
 }
