@@ -39,19 +39,19 @@ public class scController : MonoBehaviour
     public static bool GoToLevelSelectOnLoad { get; set; }
     public static int LastSelectedZoneOnMenu { get; set; }
 
-    private static scController s_instance;
-    private static scGameData s_gameData;
-    private static Dictionary<string, int> s_levelToZoneMapping;
-    private static List<string> s_levelOrder = new List<string>();
-    private static Dictionary<string, scJSONLevelData> s_levelData = new Dictionary<string, scJSONLevelData>();
-    private static int s_level;
+    private static scController m_instance;
+    private static scGameData m_gameData;
+    private static Dictionary<string, int> m_levelToZone;
+    private static List<string> m_levelOrder = new List<string>();
+    private static Dictionary<string, scJSONLevelData> m_levelData = new Dictionary<string, scJSONLevelData>();
+    private static int m_level;
 
-    private static bool s_isDead;
-    private static bool s_levelCompleted;
-    private static bool s_levelChangeRequested;
-    private static bool s_superTrajectoryPredictorActivated;
+    private static bool m_isDead;
+    private static bool m_levelCompleted;
+    private static bool m_levelChangeRequested;
+    private static bool m_superTrajectoryPredictorActivated;
 
-    private static scRocket s_rocket;
+    private static scRocket m_rocket;
     private AudioSource m_musicSource;
     private Coroutine m_musicFade;
 
@@ -71,9 +71,9 @@ public class scController : MonoBehaviour
         get
         {
             //--A deleted save (the menu's DeleteDataPressed) is loaded afresh at its next use: a new player
-            if (s_gameData == null || scProfileData.DataDeleted)
+            if (m_gameData == null || scProfileData.DataDeleted)
             {
-                s_gameData = scGameData.LoadGameDataFromFile();
+                m_gameData = scGameData.LoadGameDataFromFile();
 
                 TextAsset zonesFile = (TextAsset)Resources.Load("Zones");
                 JSONArray zones = JSON.Parse(zonesFile.text)["Zones"].AsArray;
@@ -86,12 +86,12 @@ public class scController : MonoBehaviour
                     zone.JsonLevelFile = node["ZoneJson"];
                     zone.RequiredStarCount = int.Parse(node["RequiredStarCount"]);
                     zone.ZoneLockedFromBuild = bool.Parse(node["ZoneLockedFromBuild"]);
-                    zone.ZoneUnlocked = s_gameData.GetZoneUnlocked(zone.ZoneSaveID);
-                    s_gameData.AddZoneData(zone);
+                    zone.ZoneUnlocked = m_gameData.GetZoneUnlocked(zone.ZoneSaveID);
+                    m_gameData.AddZoneData(zone);
                 }
                 scPlayerCustomisationStorer.LoadSaveData();
             }
-            return s_gameData;
+            return m_gameData;
         }
     }
 
@@ -102,35 +102,35 @@ public class scController : MonoBehaviour
     {
         get
         {
-            if (s_levelToZoneMapping == null)
+            if (m_levelToZone == null)
             {
-                s_levelToZoneMapping = new Dictionary<string, int>();
+                m_levelToZone = new Dictionary<string, int>();
                 foreach (scZoneData zone in GameDataInstance.GetAllZoneData())
                 {
                     foreach (string scene in scGlobalMenuController.GetLevelOrderForZone(zone.JsonLevelFile))
                     {
-                        s_levelToZoneMapping[scene] = zone.ZoneNumber;
+                        m_levelToZone[scene] = zone.ZoneNumber;
                     }
                 }
             }
-            return s_levelToZoneMapping;
+            return m_levelToZone;
         }
     }
 
     public static int LevelNum
     {
-        get { return s_level; }
+        get { return m_level; }
     }
 
     public bool SuperTrajectoryPredictorActivated
     {
-        get { return s_superTrajectoryPredictorActivated; }
-        set { s_superTrajectoryPredictorActivated = value; }
+        get { return m_superTrajectoryPredictorActivated; }
+        set { m_superTrajectoryPredictorActivated = value; }
     }
 
     void Awake()
     {
-        if (s_instance != null && s_instance != this)
+        if (m_instance != null && m_instance != this)
         {
             // Switched off at once so FindObjectOfType finds the persistent one from now on.
             gameObject.SetActive(false);
@@ -138,7 +138,7 @@ public class scController : MonoBehaviour
             return;
         }
 
-        s_instance = this;
+        m_instance = this;
         DontDestroyOnLoad(gameObject);
 
         m_musicSource = GetComponent<AudioSource>();
@@ -153,7 +153,7 @@ public class scController : MonoBehaviour
 
     void OnDestroy()
     {
-        if (s_instance == this)
+        if (m_instance == this)
         {
             SceneManager.sceneLoaded -= OnSceneLoaded;
         }
@@ -185,9 +185,9 @@ public class scController : MonoBehaviour
     /// </summary>
     private void OnSceneStart()
     {
-        s_isDead = false;
-        s_levelCompleted = false;
-        s_levelChangeRequested = false;
+        m_isDead = false;
+        m_levelCompleted = false;
+        m_levelChangeRequested = false;
         Paused = false;
 
         string scene = SceneManager.GetActiveScene().name;
@@ -206,13 +206,13 @@ public class scController : MonoBehaviour
             }
         }
 
-        if (!s_levelOrder.Contains(scene))
+        if (!m_levelOrder.Contains(scene))
         {
             ClearLevelData();
             SetLevelOrder(scGlobalMenuController.GetLevelOrderForZone(zone.JsonLevelFile));
         }
 
-        setLevel(s_levelOrder.IndexOf(scene));
+        setLevel(m_levelOrder.IndexOf(scene));
         GameDataInstance.LastLevelPlayed = scene;
         GameDataInstance.LastZonePlayed = zone.ZoneSaveID;
 
@@ -235,27 +235,27 @@ public class scController : MonoBehaviour
 
     public static void SetLevelOrder(List<string> levelNames)
     {
-        s_levelOrder = levelNames;
+        m_levelOrder = levelNames;
     }
 
     public static void AddLevelData(string scene, scJSONLevelData data)
     {
-        s_levelData[scene] = data;
+        m_levelData[scene] = data;
     }
 
     public void ClearLevelData()
     {
-        s_levelData.Clear();
+        m_levelData.Clear();
     }
 
     public static void setLevel(int level)
     {
-        s_level = level;
+        m_level = level;
     }
 
     public int getLevel()
     {
-        return s_level;
+        return m_level;
     }
 
     /// <summary>
@@ -268,7 +268,7 @@ public class scController : MonoBehaviour
 
     public static scJSONLevelData GetLevelDataForCurrentLevel()
     {
-        return LevelDataOfLevel(s_level);
+        return LevelDataOfLevel(m_level);
     }
 
     /// <summary>
@@ -277,7 +277,7 @@ public class scController : MonoBehaviour
     /// </summary>
     public static scJSONLevelData GetLevelDataForNextLevel(bool _sameZone)
     {
-        return LevelDataOfLevel(s_level + 1);
+        return LevelDataOfLevel(m_level + 1);
     }
 
     public static bool CurrentLevelIsGamePlayLevel()
@@ -287,11 +287,11 @@ public class scController : MonoBehaviour
 
     private static string SceneOfLevel(int levelNum)
     {
-        if (levelNum < 0 || levelNum >= s_levelOrder.Count)
+        if (levelNum < 0 || levelNum >= m_levelOrder.Count)
         {
             return null;
         }
-        return s_levelOrder[levelNum];
+        return m_levelOrder[levelNum];
     }
 
     private static scJSONLevelData LevelDataOfLevel(int levelNum)
@@ -300,7 +300,7 @@ public class scController : MonoBehaviour
         scJSONLevelData data = null;
         if (scene != null)
         {
-            s_levelData.TryGetValue(scene, out data);
+            m_levelData.TryGetValue(scene, out data);
         }
         return data;
     }
@@ -326,15 +326,15 @@ public class scController : MonoBehaviour
     /// </summary>
     public void changeLevel()
     {
-        if (s_levelChangeRequested)
+        if (m_levelChangeRequested)
         {
             return;
         }
-        s_levelChangeRequested = true;
+        m_levelChangeRequested = true;
 
-        if (CurrentLevelIsGamePlayLevel() && SceneOfLevel(s_level + 1) != null)
+        if (CurrentLevelIsGamePlayLevel() && SceneOfLevel(m_level + 1) != null)
         {
-            loadLevel(s_level + 1);
+            loadLevel(m_level + 1);
         }
         else
         {
@@ -348,7 +348,7 @@ public class scController : MonoBehaviour
     /// </summary>
     public void levelCompleted()
     {
-        s_levelCompleted = true;
+        m_levelCompleted = true;
 
         if (CurrentLevelIsGamePlayLevel())
         {
@@ -364,12 +364,12 @@ public class scController : MonoBehaviour
 
     public bool getLevelCompleted()
     {
-        return s_levelCompleted;
+        return m_levelCompleted;
     }
 
     public bool getIsDead()
     {
-        return s_isDead;
+        return m_isDead;
     }
 
     /// <summary>
@@ -380,11 +380,11 @@ public class scController : MonoBehaviour
     /// </summary>
     public void death(bool _crashed)
     {
-        if (s_isDead)
+        if (m_isDead)
         {
             return;
         }
-        s_isDead = true;
+        m_isDead = true;
 
         Rocket.Death();
 
@@ -409,7 +409,7 @@ public class scController : MonoBehaviour
     /// </summary>
     public void rewindReset()
     {
-        s_isDead = false;
+        m_isDead = false;
 
         scRocket rocket = Rocket;
         rocket.enabled = true;
@@ -423,11 +423,11 @@ public class scController : MonoBehaviour
     {
         get
         {
-            if (s_rocket == null)
+            if (m_rocket == null)
             {
-                s_rocket = FindObjectOfType<scRocket>();
+                m_rocket = FindObjectOfType<scRocket>();
             }
-            return s_rocket;
+            return m_rocket;
         }
     }
 
@@ -450,16 +450,16 @@ public class scController : MonoBehaviour
     /// </summary>
     public void FadeBGMusicOut()
     {
-        if (s_instance.m_musicFade != null)
+        if (m_instance.m_musicFade != null)
         {
-            s_instance.StopCoroutine(s_instance.m_musicFade);
+            m_instance.StopCoroutine(m_instance.m_musicFade);
         }
-        s_instance.m_musicFade = s_instance.StartCoroutine(FadeOutRoutine(s_instance.m_musicSource));
+        m_instance.m_musicFade = m_instance.StartCoroutine(FadeOutRoutine(m_instance.m_musicSource));
     }
 
     public void FadeAudioOut(AudioSource audioSource)
     {
-        s_instance.StartCoroutine(FadeOutRoutine(audioSource));
+        m_instance.StartCoroutine(FadeOutRoutine(audioSource));
     }
 
     /// <summary>
