@@ -23,13 +23,12 @@ public class scEndOfBonusGame : MonoBehaviour
     public Text m_livesText;
 
     /// <summary>
-    /// Seconds the end screen shows before the main menu loads, unless its button is pressed.
+    /// Seconds the end screen shows before the main menu loads.
     /// </summary>
     public float m_timeBeforeReturn = 5f;
 
     private scController m_controller;
     private bool m_shown = false;
-    private bool m_returning = false;
     private bool m_newUnlocksRaised = false;
 
     void Start()
@@ -60,11 +59,7 @@ public class scEndOfBonusGame : MonoBehaviour
 
         // The camera's end zoom would hand over to the controller's next level; the bonus game
         // returns to the main menu instead.
-        scCameraController cameraController = FindObjectOfType<scCameraController>();
-        if (cameraController != null)
-        {
-            cameraController.enabled = false;
-        }
+        FindObjectOfType<scCameraController>().enabled = false;
 
         string items = string.Empty;
         for (int i = 0; i < m_itemsCollectedLastGame.Count; ++i)
@@ -98,23 +93,6 @@ public class scEndOfBonusGame : MonoBehaviour
     private IEnumerator ReturnAfterDelay()
     {
         yield return new WaitForSeconds(m_timeBeforeReturn);
-        ReturnToMainMenu();
-    }
-
-    /// <summary>
-    /// The end screen's button.
-    /// </summary>
-    public void ContinueButtonClicked()
-    {
-        ReturnToMainMenu();
-    }
-
-    private void ReturnToMainMenu()
-    {
-        if (!m_returning)
-        {
-            m_returning = true;
-            scCancelLaunch.ReturnToMainMenuLogic();
-        }
+        scCancelLaunch.ReturnToMainMenuLogic();
     }
 }
