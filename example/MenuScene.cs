@@ -218,8 +218,6 @@ public static class MenuScene
         var popup = SceneKit.Add<scAwardPrizesPopup>("AwardPrizesPopup", parent);
         popup.m_popupAnimator = popup.gameObject.AddComponent<Animator>();
         popup.m_iconImage = SceneKit.Add<Image>("Icon", popup.transform);
-        popup.m_secondIconImage = SceneKit.Add<Image>("SecondIcon", popup.transform);
-        popup.m_thirdIconImage = SceneKit.Add<Image>("ThirdIcon", popup.transform);
         popup.m_titleText = SceneKit.Label("PrizeTitle", popup.transform);
         popup.m_messageText = SceneKit.Label("PrizeMessage", popup.transform);
         popup.gameObject.SetActive(false);

@@ -11,9 +11,6 @@ public class scAwardPrizesPopup : MonoBehaviour
     public Animator m_popupAnimator;
 
     public Image m_iconImage;
-    //--Room for two more icons, shown only when asked for
-    public Image m_secondIconImage;
-    public Image m_thirdIconImage;
 
     public Text m_titleText;
     public Text m_messageText;
@@ -27,10 +24,6 @@ public class scAwardPrizesPopup : MonoBehaviour
         gameObject.SetActive(true);
 
         m_iconImage.sprite = icon;
-        m_secondIconImage.sprite = secondIcon;
-        m_thirdIconImage.sprite = thirdIcon;
-        m_secondIconImage.gameObject.SetActive(showExtraIcons);
-        m_thirdIconImage.gameObject.SetActive(showExtraIcons);
 
         m_titleText.text = title;
         m_messageText.text = message;
@@ -40,18 +33,16 @@ public class scAwardPrizesPopup : MonoBehaviour
     }
 
     /// <summary>
-    /// The callback is taken before it runs, so a second tap can't run it again.
+    /// The level select's skip shows its prize with no callback.
     /// </summary>
     public void ButtonClicked()
     {
         m_popupAnimator.enabled = true;
         m_popupAnimator.CrossFade("NewPopUp_Out", 0);
 
-        Action callback = m_callback;
-        m_callback = null;
-        if (callback != null)
+        if (m_callback != null)
         {
-            callback();
+            m_callback();
         }
     }
 }
