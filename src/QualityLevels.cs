@@ -3,7 +3,5 @@
 /// </summary>
 public enum QualityLevels
 {
-    Low = 0,
-    Medium = 1,
     High = 2
 }

@@ -96,7 +96,7 @@ public class LaserTests : GameTest
     public void LowQualityRaycastsLessOftenThanHigh()
     {
         Assert.Equal(20, MeasurementsIn60Frames((int)QualityLevels.High));
-        Assert.Equal(10, MeasurementsIn60Frames((int)QualityLevels.Low));
+        Assert.Equal(10, MeasurementsIn60Frames(0));
     }
 
     [Fact]
