@@ -23,10 +23,8 @@ public class scLevelMenuItem : scMenuItem
     private bool m_unlocked;
     private bool m_isSkipLevelable;
 
-    private string m_levelDataID;
     private string m_levelName;
     private string m_levelScene;
-    private scJSONLevelData m_levelData;
 
     /// <summary>
     /// A new level on a reused item starts out not skippable; the level select marks the skippable
@@ -34,12 +32,7 @@ public class scLevelMenuItem : scMenuItem
     /// </summary>
     public string LevelDataID
     {
-        get { return m_levelDataID; }
-        set
-        {
-            m_levelDataID = value;
-            m_isSkipLevelable = false;
-        }
+        set { m_isSkipLevelable = false; }
     }
 
     public string LevelName
@@ -54,10 +47,10 @@ public class scLevelMenuItem : scMenuItem
         set { m_levelScene = value; }
     }
 
+    //--Nothing on the item reads the level's data
     public scJSONLevelData LevelData
     {
-        get { return m_levelData; }
-        set { m_levelData = value; }
+        set { }
     }
 
     //--The shown state follows at once, so an unlock by the skip ad shows without another Setup

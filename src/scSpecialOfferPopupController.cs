@@ -47,10 +47,4 @@ public class scSpecialOfferPopupController : MonoBehaviour
             scController.GameDataInstance.SetProfileDateTime(scGameData.TIME_LAST_SPECIAL_OFFER_SHOWED, DateTime.Now);
         }
     }
-
-    public void ClosePopup()
-    {
-        m_popupAnimator.enabled = true;
-        m_popupAnimator.CrossFade("NewPopUp_Out", 0);
-    }
 }
