@@ -8,9 +8,7 @@ using UnityEngine;
 /// <summary>
 /// The save data: named scProfileTables, written as one plain text file under
 /// Application.persistentDataPath. Each value is one line of four tab-separated fields:
-/// table, key, type (int, string, bool, datetime) and value; a backslash, tab, carriage return
-/// or new line inside a field is written as \\, \t, \r or \n. Null strings are not written, so
-/// they read back as absent, which gives null again.
+/// table, key, type (int, string, bool, datetime) and value.
 /// </summary>
 public class scProfileData
 {
@@ -62,16 +60,11 @@ public class scProfileData
 
 		foreach (string line in File.ReadAllLines(path, Encoding.UTF8))
 		{
-			if (line.Length == 0)
-			{
-				continue;
-			}
-
 			string[] fields = line.Split('\t');
-			string tableKey = Unescape(fields[0]);
-			string key = Unescape(fields[1]);
+			string tableKey = fields[0];
+			string key = fields[1];
 			string type = fields[2];
-			string text = Unescape(fields[3]);
+			string text = fields[3];
 
 			object value;
 			switch (type)
@@ -125,20 +118,16 @@ public class scProfileData
 					type = TYPE_DATETIME;
 					text = ((DateTime)entry.Value).ToString("o", CultureInfo.InvariantCulture);
 				}
-				else if (entry.Value is string)
+				else
 				{
 					type = TYPE_STRING;
 					text = (string)entry.Value;
 				}
-				else
-				{
-					continue;
-				}
 
-				builder.Append(Escape(table.Key)).Append('\t')
-					.Append(Escape(entry.Key)).Append('\t')
+				builder.Append(table.Key).Append('\t')
+					.Append(entry.Key).Append('\t')
 					.Append(type).Append('\t')
-					.Append(Escape(text)).Append('\n');
+					.Append(text).Append('\n');
 			}
 		}
 
@@ -163,35 +152,5 @@ public class scProfileData
 			File.Delete(path);
 		}
 		m_tables.Clear();
-	}
-
-	private static string Escape(string text)
-	{
-		return text.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\r", "\\r").Replace("\n", "\\n");
-	}
-
-	private static string Unescape(string text)
-	{
-		StringBuilder builder = new StringBuilder(text.Length);
-		for (int i = 0; i < text.Length; i++)
-		{
-			char c = text[i];
-			if (c == '\\' && i + 1 < text.Length)
-			{
-				i++;
-				switch (text[i])
-				{
-					case 't': builder.Append('\t'); break;
-					case 'r': builder.Append('\r'); break;
-					case 'n': builder.Append('\n'); break;
-					default: builder.Append(text[i]); break;
-				}
-			}
-			else
-			{
-				builder.Append(c);
-			}
-		}
-		return builder.ToString();
 	}
 }

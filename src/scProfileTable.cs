@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 /// <summary>
 /// One named table of the save data: typed values (integer, string, bool, DateTime) by key.
-/// A getter gives the caller's default when the key is absent or holds a value of another type.
+/// A getter gives the caller's default when the key is absent.
 /// </summary>
 public class scProfileTable
 {
@@ -13,7 +13,7 @@ public class scProfileTable
 	public int GetIntegerValue(string key, int defaultValue)
 	{
 		object value;
-		if (m_values.TryGetValue(key, out value) && value is int)
+		if (m_values.TryGetValue(key, out value))
 		{
 			return (int)value;
 		}
@@ -32,7 +32,7 @@ public class scProfileTable
 	public string GetStringValue(string key)
 	{
 		object value;
-		if (m_values.TryGetValue(key, out value) && value is string)
+		if (m_values.TryGetValue(key, out value))
 		{
 			return (string)value;
 		}
@@ -47,7 +47,7 @@ public class scProfileTable
 	public bool GetBoolValue(string key, bool defaultValue)
 	{
 		object value;
-		if (m_values.TryGetValue(key, out value) && value is bool)
+		if (m_values.TryGetValue(key, out value))
 		{
 			return (bool)value;
 		}
@@ -65,7 +65,7 @@ public class scProfileTable
 	public DateTime GetDateTimeValue(string key, DateTime? defaultValue = null)
 	{
 		object value;
-		if (m_values.TryGetValue(key, out value) && value is DateTime)
+		if (m_values.TryGetValue(key, out value))
 		{
 			return (DateTime)value;
 		}
