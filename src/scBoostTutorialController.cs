@@ -30,10 +30,7 @@ public class scBoostTutorialController : MonoBehaviour
 
     void OnDestroy()
     {
-        if (m_cancelLaunch != null)
-        {
-            m_cancelLaunch.UnregisterBoostUsed(BoostUsed);
-        }
+        m_cancelLaunch.UnregisterBoostUsed(BoostUsed);
     }
 
     private void BoostUsed()

@@ -79,11 +79,7 @@ public class scCustomisationButton : MonoBehaviour
     /// </summary>
     public void ButtonClicked()
     {
-        scUIAudio uiAudio = FindObjectOfType<scUIAudio>();
-        if (uiAudio != null)
-        {
-            uiAudio.PlayButtonClicked();
-        }
+        FindObjectOfType<scUIAudio>().PlayButtonClicked();
 
         Animator lockedTextAnimator = FindObjectOfType<scGlobalMenuController>().m_customisationLockedTextAnimator;
 

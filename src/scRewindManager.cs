@@ -29,10 +29,7 @@ public class scRewindManager : MonoBehaviour
 
     public static void AddRewindable(iRewindable rewindable)
     {
-        if (!m_rewindables.Contains(rewindable))
-        {
-            m_rewindables.Add(rewindable);
-        }
+        m_rewindables.Add(rewindable);
     }
 
     public static void RemoveRewindable(iRewindable rewindable)

@@ -25,9 +25,7 @@ public class scRewindTutorialController : MonoBehaviour
             return false;
         }
 
-        scRewindManager rewindManager = FindObjectOfType<scRewindManager>();
-
-        return rewindManager != null && rewindManager.HasRecordedData;
+        return FindObjectOfType<scRewindManager>().HasRecordedData;
     }
 
     public void StartRewindTutorial()
