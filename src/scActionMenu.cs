@@ -165,7 +165,7 @@ public class scActionMenu : MonoBehaviour
 		UpdatePowerupText();
 		int levelId = m_controller.getLevel() + 1;
 		int zoneNumber;
-		scController.m_levelToZoneMapping.TryGetValue(scController.GameDataInstance.LastLevelPlayed ?? "", out zoneNumber);
+		scController.m_levelToZoneMapping.TryGetValue(scController.GameDataInstance.LastLevelPlayed, out zoneNumber);
 		m_levelTitleText.text = LocalisationSystem.Instance.GetText("LABEL_LEVEL") + " " + zoneNumber + "-" + levelId;
 		
 		m_powerupIAPAnimator.gameObject.SetActive(false);
