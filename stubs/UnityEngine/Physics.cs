@@ -1,6 +1,6 @@
 // Stand-in for Unity's physics (written for this project, not Unity's code): sphere and box colliders,
-// Physics.Raycast against enabled colliders with layers, and OnTriggerEnter/OnTriggerExit when a collider
-// starts or stops overlapping a trigger collider. No rigid body dynamics.
+// Physics.Raycast against enabled colliders with layers, and OnTriggerEnter when a collider starts to
+// overlap a trigger collider. No rigid body dynamics.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -22,9 +22,7 @@ namespace UnityEngine
 
     public class SphereCollider : Collider
     {
-        public Vector3 center { get; set; }
         public float radius { get; set; } = 0.5f;
-        internal override Vector3 Centre { get { return transform.TransformPoint(center); } }
         internal override float Radius { get { return radius * MaxAbs(transform.lossyScale); } }
         internal override bool Contains(Vector3 p) { return Vector3.Distance(p, Centre) <= Radius; }
         internal override float? Hit(Ray ray)
@@ -42,20 +40,18 @@ namespace UnityEngine
 
     public class BoxCollider : Collider
     {
-        public Vector3 center { get; set; }
         public Vector3 size { get; set; } = Vector3.one;
-        internal override Vector3 Centre { get { return transform.TransformPoint(center); } }
         internal override float Radius { get { return Vector3.Scale(size, transform.lossyScale).magnitude * 0.5f; } }
         internal override bool Contains(Vector3 p)
         {
-            Vector3 local = transform.InverseTransformPoint(p) - center;
+            Vector3 local = transform.InverseTransformPoint(p);
             return Mathf.Abs(local.x) <= size.x / 2f && Mathf.Abs(local.y) <= size.y / 2f && Mathf.Abs(local.z) <= size.z / 2f;
         }
         internal override float? Hit(Ray ray)
         {
             // Slab test in the box's own space.
-            Vector3 o = transform.InverseTransformPoint(ray.origin) - center;
-            Vector3 d = transform.InverseTransformPoint(ray.origin + ray.direction) - center - o;
+            Vector3 o = transform.InverseTransformPoint(ray.origin);
+            Vector3 d = transform.InverseTransformPoint(ray.origin + ray.direction) - o;
             float tMin = float.NegativeInfinity, tMax = float.PositiveInfinity;
             for (int i = 0; i < 3; i++)
             {
@@ -74,13 +70,10 @@ namespace UnityEngine
     {
         public Vector3 point { get; internal set; }
         public float distance { get; internal set; }
-        public Collider collider { get; internal set; }
-        public Transform transform { get { return collider == null ? null : collider.transform; } }
     }
 
     public static class Physics
     {
-        public const int DefaultRaycastLayers = ~4;
         internal static readonly HashSet<(Collider, Collider)> s_touching = new HashSet<(Collider, Collider)>();
 
         private static IEnumerable<Collider> Colliders()
@@ -101,13 +94,11 @@ namespace UnityEngine
                 {
                     best = t.Value;
                     found = true;
-                    hitInfo = new RaycastHit { point = ray.origin + ray.direction * t.Value, distance = t.Value, collider = c };
+                    hitInfo = new RaycastHit { point = ray.origin + ray.direction * t.Value, distance = t.Value };
                 }
             }
             return found;
         }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { return Raycast(ray, out hitInfo, maxDistance, DefaultRaycastLayers); }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, float.PositiveInfinity); }
 
         private static bool Overlap(Collider a, Collider b)
         {
@@ -123,7 +114,7 @@ namespace UnityEngine
             return Vector3.Distance(a.Centre, b.Centre) <= a.Radius + b.Radius;
         }
 
-        // Each frame: OnTriggerEnter when a collider starts to overlap a trigger collider, OnTriggerExit when it stops.
+        // Each frame: OnTriggerEnter when a collider starts to overlap a trigger collider.
         internal static void UpdateTriggers()
         {
             List<Collider> all = Colliders().ToList();
@@ -132,8 +123,6 @@ namespace UnityEngine
                 foreach (Collider other in all)
                     if (other != trigger && other.gameObject != trigger.gameObject && Overlap(trigger, other)) now.Add((trigger, other));
             foreach (var pair in now.Where(p => !s_touching.Contains(p)).ToList()) Notify(pair, "OnTriggerEnter");
-            foreach (var pair in s_touching.Where(p => !now.Contains(p)).ToList())
-                if (pair.Item1.Live && pair.Item2.Live) Notify(pair, "OnTriggerExit");
             s_touching.Clear();
             s_touching.UnionWith(now);
         }

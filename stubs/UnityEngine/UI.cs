@@ -2,25 +2,13 @@
 // its sprite; nothing is drawn. LayoutUtility measures a Text plainly (its characters times its font size for
 // width, its lines for height), so that over-long text is told from text that fits.
 using System;
-using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
 {
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public enum TextAnchor { UpperLeft }
     public enum HorizontalWrapMode { Wrap, Overflow }
     public enum VerticalWrapMode { Truncate, Overflow }
-}
-
-namespace UnityEngine.Events
-{
-    public class UnityEvent
-    {
-        private readonly List<Action> m_listeners = new List<Action>();
-        public void AddListener(Action call) { m_listeners.Add(call); }
-        public void RemoveAllListeners() { m_listeners.Clear(); }
-        public void Invoke() { foreach (Action a in m_listeners.ToList()) a(); }
-    }
 }
 
 namespace UnityEngine.EventSystems
@@ -35,9 +23,7 @@ namespace UnityEngine.UI
         public Color color { get; set; } = Color.white;
         public RectTransform rectTransform { get { return (RectTransform)transform; } }
     }
-    public class MaskableGraphic : Graphic { }
-
-    public class Text : MaskableGraphic
+    public class Text : Graphic
     {
         public string text { get; set; } = "";
         public Font font { get; set; }
@@ -45,20 +31,16 @@ namespace UnityEngine.UI
         public TextAnchor alignment { get; set; }
         public HorizontalWrapMode horizontalOverflow { get; set; }
         public VerticalWrapMode verticalOverflow { get; set; }
-        public bool resizeTextForBestFit { get; set; }
     }
 
-    public class Image : MaskableGraphic
+    public class Image : Graphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
         public Sprite sprite { get; set; }
         public float fillAmount { get; set; } = 1f;
-        public Type type { get; set; }
     }
-    public class RawImage : MaskableGraphic { public Texture texture { get; set; } }
 
     public class Selectable : EventSystems.UIBehaviour { public bool interactable { get; set; } = true; }
-    public class Button : Selectable { public Events.UnityEvent onClick { get; } = new Events.UnityEvent(); }
+    public class Button : Selectable { }
 
     public class Mask : EventSystems.UIBehaviour { public bool showMaskGraphic { get; set; } = true; }
 
@@ -68,14 +50,12 @@ namespace UnityEngine.UI
         public float minHeight { get; set; } = -1f;
         public float preferredWidth { get; set; } = -1f;
         public float preferredHeight { get; set; } = -1f;
-        public float flexibleWidth { get; set; } = -1f;
-        public float flexibleHeight { get; set; } = -1f;
     }
 
     // Sizes its RectTransform to the preferred size each frame, where its fit mode asks for it.
     public class ContentSizeFitter : EventSystems.UIBehaviour
     {
-        public enum FitMode { Unconstrained, MinSize, PreferredSize }
+        public enum FitMode { Unconstrained, PreferredSize }
         public FitMode horizontalFit { get; set; }
         public FitMode verticalFit { get; set; }
         private void LateUpdate()
