@@ -18,7 +18,6 @@ namespace UnityEngine
         public override string ToString() { return name; }
         public override bool Equals(object other) { return other is Object o ? this == o : false; }
         public override int GetHashCode() { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
-        public int GetInstanceID() { return GetHashCode(); }
 
         public static bool operator ==(Object a, Object b)
         {
@@ -30,9 +29,7 @@ namespace UnityEngine
         public static bool operator !=(Object a, Object b) { return !(a == b); }
         public static implicit operator bool(Object o) { return o != null; }
 
-        public static void Destroy(Object obj) { EngineHost.QueueDestroy(obj, 0f); }
-        public static void Destroy(Object obj, float t) { EngineHost.QueueDestroy(obj, t); }
-        public static void DestroyImmediate(Object obj) { EngineHost.DestroyNow(obj); }
+        public static void Destroy(Object obj) { EngineHost.QueueDestroy(obj); }
         public static void DontDestroyOnLoad(Object obj)
         {
             GameObject go = obj as GameObject ?? (obj as Component)?.gameObject;
@@ -40,21 +37,9 @@ namespace UnityEngine
         }
 
         public static T Instantiate<T>(T original) where T : Object { return (T)EngineHost.Clone(original, null); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)EngineHost.Clone(original, parent); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            T copy = (T)EngineHost.Clone(original, null);
-            Transform t = (copy as GameObject)?.transform ?? (copy as Component)?.transform;
-            if (t != null) { t.position = position; t.rotation = rotation; }
-            return copy;
-        }
-        public static Object Instantiate(Object original) { return EngineHost.Clone(original, null); }
-        public static Object Instantiate(Object original, Transform parent) { return EngineHost.Clone(original, parent); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Instantiate<Object>(original, position, rotation); }
 
         public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
         public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
-        public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
         public static Object[] FindObjectsOfType(Type type)
         {
             var found = new List<Object>();
@@ -77,15 +62,10 @@ namespace UnityEngine
 
         public GameObject gameObject { get { return m_gameObject; } }
         public Transform transform { get { return m_gameObject.transform; } }
-        public string tag { get { return m_gameObject.tag; } set { m_gameObject.tag = value; } }
         public new string name { get { return m_gameObject.name; } set { m_gameObject.name = value; } }
-        public bool CompareTag(string t) { return m_gameObject.tag == t; }
 
         public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
-        public T[] GetComponents<T>() { return m_gameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return m_gameObject.GetComponentInChildren<T>(includeInactive); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_gameObject.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return m_gameObject.GetComponentInParent<T>(); }
 
         internal virtual bool IsEnabledForMessages { get { return true; } }
@@ -119,32 +99,15 @@ namespace UnityEngine
             return co;
         }
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.m_done = true; }
-        public void StopCoroutine(IEnumerator routine) { foreach (Coroutine c in m_coroutines) if (c.m_routine == routine) c.m_done = true; }
-        public void StopAllCoroutines() { foreach (Coroutine c in m_coroutines) c.m_done = true; }
-        public void Invoke(string method, float time) { StartCoroutine(InvokeLater(method, time)); }
-        private IEnumerator InvokeLater(string method, float time)
-        {
-            yield return new WaitForSeconds(time);
-            EngineHost.Send(this, method);
-        }
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class YieldInstruction { }
     public class WaitForEndOfFrame : YieldInstruction { }
-    public class WaitForFixedUpdate : YieldInstruction { }
     public class WaitForSeconds : YieldInstruction
     {
         internal float m_seconds;
         public WaitForSeconds(float seconds) { m_seconds = seconds; }
     }
-    public class WaitForSecondsRealtime : WaitForSeconds { public WaitForSecondsRealtime(float seconds) : base(seconds) { } }
-    public class WaitUntil : YieldInstruction
-    {
-        internal Func<bool> m_predicate;
-        public WaitUntil(Func<bool> predicate) { m_predicate = predicate; }
-    }
-    public class WaitWhile : WaitUntil { public WaitWhile(Func<bool> predicate) : base(() => !predicate()) { } }
 
     public class Coroutine : YieldInstruction
     {
@@ -163,7 +126,6 @@ namespace UnityEngine
             if (m_waitingOn is WaitForEndOfFrame) { if (endOfFrame) Step(); return; }
             if (endOfFrame) return;
             if (m_waitingOn is WaitForSeconds && Time.time < m_resumeTime) return;
-            if (m_waitingOn is WaitUntil until && !until.m_predicate()) return;
             if (m_waitingOn is Coroutine inner && !inner.m_done) return;
             if (m_waitingOn is IEnumerator) return;
             Step();
@@ -189,7 +151,7 @@ namespace UnityEngine
     public static class EngineHost
     {
         internal static readonly List<GameObject> s_objects = new List<GameObject>();
-        private static readonly List<(Object obj, float time)> s_destroyQueue = new List<(Object, float)>();
+        private static readonly List<Object> s_destroyQueue = new List<Object>();
         private static readonly Dictionary<string, Action> s_sceneBuilders = new Dictionary<string, Action>();
         private static readonly Dictionary<string, Func<GameObject>> s_prefabBuilders = new Dictionary<string, Func<GameObject>>();
         private static readonly Dictionary<string, GameObject> s_prefabAssets = new Dictionary<string, GameObject>();
@@ -200,8 +162,6 @@ namespace UnityEngine
 
         public static void RegisterScene(string name, Action builder) { s_sceneBuilders[name] = builder; }
         public static void RegisterPrefab(string path, Func<GameObject> builder) { s_prefabBuilders[path] = builder; s_prefabAssets.Remove(path); }
-        public static bool HasScene(string name) { return s_sceneBuilders.ContainsKey(name); }
-        public static IEnumerable<string> SceneNames { get { return s_sceneBuilders.Keys; } }
 
         // Destroys every object, persistent ones too, and forgets the time: a fresh start for tests.
         public static void Reset()
@@ -277,7 +237,6 @@ namespace UnityEngine
             foreach (Component c in all) if (Alive(c) && c.m_started) Send(c, "LateUpdate");
             foreach (Component c in Behaviours()) TickCoroutines(c, true);
             Animator.ApplyStateEnds();
-            Input.EndFrame();
             FlushDestroy();
             if (s_sceneToLoad != null) LoadSceneNow(s_sceneToLoad);
         }
@@ -373,17 +332,17 @@ namespace UnityEngine
                 if (child.gameObject.activeSelf) ActiveChanged(child.gameObject, nowActive);
         }
 
-        internal static void QueueDestroy(Object obj, float delay)
+        internal static void QueueDestroy(Object obj)
         {
             if (obj is null) return;
-            s_destroyQueue.Add((obj, Time.time + delay));
+            s_destroyQueue.Add(obj);
         }
 
         private static void FlushDestroy()
         {
-            var due = s_destroyQueue.Where(d => d.time <= Time.time).ToList();
-            s_destroyQueue.RemoveAll(d => d.time <= Time.time);
-            foreach (var d in due) DestroyNow(d.obj);
+            var due = s_destroyQueue.ToList();
+            s_destroyQueue.Clear();
+            foreach (Object obj in due) DestroyNow(obj);
         }
 
         internal static void DestroyNow(Object obj)

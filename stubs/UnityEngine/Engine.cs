@@ -14,17 +14,13 @@ namespace UnityEngine
         public static float frameStep = 1f / 60f;
         public static float time { get; private set; }
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get { return deltaTime; } }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float realtimeSinceStartup { get { return time; } }
-        public static float unscaledTime { get { return time; } }
-        public static float timeScale { get; set; } = 1f;
-        public static int frameCount { get; private set; }
-        internal static void BeginFrame() { deltaTime = frameStep * timeScale; time += deltaTime; frameCount++; }
-        internal static void Reset() { time = 0f; deltaTime = 0f; frameCount = 0; timeScale = 1f; }
+        internal static void BeginFrame() { deltaTime = frameStep; time += deltaTime; }
+        internal static void Reset() { time = 0f; deltaTime = 0f; }
     }
 
-    public enum KeyCode { None, Backspace, Tab, Return, Escape, Space, UpArrow, DownArrow, RightArrow, LeftArrow, A, D, S, W }
+    public enum KeyCode { UpArrow, DownArrow }
 
     public static class Input
     {
@@ -38,11 +34,8 @@ namespace UnityEngine
         public static void PressKey(KeyCode key) { s_keys.Add(key); }
 
         public static bool GetMouseButton(int button) { return button == 0 && s_down; }
-        public static bool GetMouseButtonDown(int button) { return button == 0 && s_downThisFrame; }
         public static bool GetMouseButtonUp(int button) { return button == 0 && s_upThisFrame; }
         public static bool GetKeyDown(KeyCode key) { return s_keysThisFrame.Contains(key); }
-        public static bool GetKey(KeyCode key) { return s_keysThisFrame.Contains(key); }
-        public static int touchCount { get { return s_down ? 1 : 0; } }
 
         internal static void BeginFrame()
         {
@@ -53,7 +46,6 @@ namespace UnityEngine
             s_keysThisFrame.UnionWith(s_keys);
             s_keys.Clear();
         }
-        internal static void EndFrame() { }
         internal static void Reset() { s_down = s_wasDown = s_downThisFrame = s_upThisFrame = false; s_keys.Clear(); s_keysThisFrame.Clear(); mousePosition = Vector3.zero; }
     }
 
@@ -61,10 +53,9 @@ namespace UnityEngine
     {
         public static int width { get; set; } = 1080;
         public static int height { get; set; } = 1920;
-        public static float dpi { get { return 320f; } }
     }
 
-    public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer, LinuxEditor }
+    public enum RuntimePlatform { OSXPlayer, WindowsPlayer, IPhonePlayer, Android, LinuxPlayer }
 
     public enum SystemLanguage
     {
@@ -83,8 +74,6 @@ namespace UnityEngine
         {
             get { return OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : RuntimePlatform.LinuxPlayer; }
         }
-        public static bool isEditor { get { return false; } }
-        public static int targetFrameRate { get; set; }
 
         // The machine's language, from LANG (fr_FR.UTF-8 gives French); the host or a test may set another.
         public static SystemLanguage systemLanguage
@@ -119,8 +108,6 @@ namespace UnityEngine
             }
             set { s_dataPath = value; }
         }
-        public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
-        public static void Quit() { }
     }
 
     public static class Debug
@@ -130,9 +117,6 @@ namespace UnityEngine
         private static void Write(string kind, object message) { if (enabled) Console.Error.WriteLine(kind + message); }
         public static void Log(object message) { Write("", message); }
         public static void Log(object message, Object context) { Write("", message); }
-        public static void LogFormat(string format, params object[] args) { Write("", string.Format(format, args)); }
-        public static void LogWarning(object message) { Write("Warning: ", message); }
-        public static void LogWarning(object message, Object context) { Write("Warning: ", message); }
         public static void LogError(object message) { Write("Error: ", message); }
         public static void LogError(object message, Object context) { Write("Error: ", message); }
         public static void LogErrorFormat(string format, params object[] args) { Write("Error: ", string.Format(format, args)); }
@@ -145,19 +129,12 @@ namespace UnityEngine
         public TextAsset(string text) { this.text = text; }
         public string text { get; }
     }
-    public class Texture : Object { }
-    public class Texture2D : Texture { }
     public class Sprite : Object { }
     public class Font : Object { }
-    public class AudioClip : Object { public float length { get { return 1f; } } }
-    public class Mesh : Object { }
-    public class Shader : Object { }
+    public class AudioClip : Object { }
     public class Material : Object
     {
-        public Material() { }
-        public Material(Material source) { name = source.name; color = source.color; }
         public Color color { get; set; } = Color.white;
-        public void SetColor(string property, Color value) { color = value; }
     }
 
     public static class Resources
@@ -185,7 +162,7 @@ namespace UnityEngine
                 if (prefab != null) return prefab;
             }
             if (type == null) type = ArtTypeOf(path);
-            if (type == null || !(type == typeof(Sprite) || type == typeof(Material) || type == typeof(Font) || type == typeof(AudioClip) || type == typeof(Texture2D) || type == typeof(Texture)))
+            if (type == null || !(type == typeof(Sprite) || type == typeof(Material) || type == typeof(Font) || type == typeof(AudioClip)))
                 return null;
             var art = (Object)Activator.CreateInstance(type);
             art.name = Path.GetFileName(path);
@@ -203,8 +180,8 @@ namespace UnityEngine
         }
     }
 
-    public enum FullScreenMovieControlMode { Full, Minimal, CancelOnInput, Hidden }
-    public enum FullScreenMovieScalingMode { None, AspectFit, AspectFill, Fill }
+    public enum FullScreenMovieControlMode { Hidden }
+    public enum FullScreenMovieScalingMode { AspectFill }
     public static class Handheld
     {
         public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode, FullScreenMovieScalingMode scalingMode) { return true; }
@@ -212,28 +189,18 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public static Camera main { get { return FindObjectsOfType<Camera>().FirstOrDefault(c => c.CompareTag("MainCamera")); } }
-        public float fieldOfView { get; set; } = 60f;
-        public float orthographicSize { get; set; } = 5f;
-        public Color backgroundColor { get; set; }
+        public static Camera main { get { return FindObjectsOfType<Camera>().FirstOrDefault(c => c.gameObject.tag == "MainCamera"); } }
     }
-    public class AudioListener : Behaviour { public static float volume { get; set; } = 1f; }
+    public class AudioListener : Behaviour { }
 
     public class AudioSource : Behaviour
     {
         public AudioClip clip { get; set; }
         public bool loop { get; set; }
         public float volume { get; set; } = 1f;
-        public float pitch { get; set; } = 1f;
-        public bool mute { get; set; }
-        public bool playOnAwake { get; set; } = true;
         public bool isPlaying { get; private set; }
-        public AudioClip lastPlayedOneShot { get; private set; }
         public void Play() { isPlaying = clip != null; }
         public void Stop() { isPlaying = false; }
-        public void Pause() { isPlaying = false; }
-        public void PlayOneShot(AudioClip oneShot) { lastPlayedOneShot = oneShot; }
-        public void PlayOneShot(AudioClip oneShot, float volumeScale) { lastPlayedOneShot = oneShot; }
     }
 
     // An Animator has no clips of its own: it records the state it was last asked to play. The host may say
@@ -243,16 +210,10 @@ namespace UnityEngine
         private static readonly Dictionary<string, Action<Animator>> s_stateEnds = new Dictionary<string, Action<Animator>>();
         internal static readonly List<Animator> s_pendingEnds = new List<Animator>();
         public string currentState { get; private set; }
-        public float speed { get; set; } = 1f;
 
         public static void RegisterStateEnd(string state, Action<Animator> leavesBehind) { s_stateEnds[state] = leavesBehind; }
         public void Play(string state) { Enter(state); }
-        public void Play(string state, int layer) { Enter(state); }
-        public void Play(string state, int layer, float normalizedTime) { Enter(state); }
         public void CrossFade(string state, float duration) { Enter(state); }
-        public void CrossFade(string state, float duration, int layer) { Enter(state); }
-        public void SetTrigger(string trigger) { Enter(trigger); }
-        public void SetBool(string parameter, bool value) { }
         private void Enter(string state)
         {
             currentState = state;
@@ -270,51 +231,39 @@ namespace UnityEngine
     {
         public bool enabled { get; set; } = true;
         public Material material { get; set; }
-        public Material sharedMaterial { get { return material; } set { material = value; } }
-        public Material[] materials { get { return material == null ? new Material[0] : new[] { material }; } set { material = value.FirstOrDefault(); } }
         internal override bool IsEnabledForMessages { get { return enabled; } }
     }
     public class MeshRenderer : Renderer { }
     public class SkinnedMeshRenderer : Renderer { }
-    public class SpriteRenderer : Renderer { public Sprite sprite { get; set; } public Color color { get; set; } = Color.white; }
     public class TrailRenderer : Renderer
     {
         public float time { get; set; } = 5f;
-        public bool emitting { get; set; } = true;
         public void Clear() { }
     }
     public class LineRenderer : Renderer
     {
         private Vector3[] m_positions = new Vector3[0];
-        public bool useWorldSpace { get; set; } = true;
-        public float startWidth { get; set; } = 1f;
-        public float endWidth { get; set; } = 1f;
         public int positionCount { get { return m_positions.Length; } set { Array.Resize(ref m_positions, value); } }
         public void SetVertexCount(int count) { positionCount = count; }
-        public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
+        public void SetWidth(float start, float end) { }
         public void SetPosition(int index, Vector3 position) { m_positions[index] = position; }
         public Vector3 GetPosition(int index) { return m_positions[index]; }
     }
-    public class MeshFilter : Component { public Mesh mesh { get; set; } }
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; } = true;
-        public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
-        public void Clear() { }
+        public void Play() { }
+        public void Stop() { }
     }
-    public class Rigidbody : Component { public bool isKinematic { get; set; } public Vector3 velocity { get; set; } }
 }
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     public struct Scene
     {
         internal Scene(string name) { this.name = name; }
         public string name { get; }
-        public bool IsValid() { return name != null; }
     }
 
     public static class SceneManager
@@ -324,7 +273,6 @@ namespace UnityEngine.SceneManagement
         public static Scene GetActiveScene() { return s_activeScene; }
         // At the end of the frame the current scene's objects are destroyed and the host builds the new one.
         public static void LoadScene(string sceneName) { EngineHost.s_sceneToLoad = sceneName; }
-        public static void LoadScene(int sceneBuildIndex) { throw new NotSupportedException("scenes are loaded by name here"); }
         internal static void RaiseSceneLoaded() { sceneLoaded?.Invoke(s_activeScene, LoadSceneMode.Single); }
     }
 }
