@@ -12,12 +12,7 @@ public class scProfileTable
 
 	public int GetIntegerValue(string key, int defaultValue)
 	{
-		object value;
-		if (m_values.TryGetValue(key, out value))
-		{
-			return (int)value;
-		}
-		return defaultValue;
+		return GetValue(key, defaultValue);
 	}
 
 	public void SetIntegerValue(string key, int value)
@@ -31,12 +26,7 @@ public class scProfileTable
 	/// </summary>
 	public string GetStringValue(string key)
 	{
-		object value;
-		if (m_values.TryGetValue(key, out value))
-		{
-			return (string)value;
-		}
-		return string.Empty;
+		return GetValue(key, string.Empty);
 	}
 
 	public void SetStringValue(string key, string value)
@@ -46,12 +36,7 @@ public class scProfileTable
 
 	public bool GetBoolValue(string key, bool defaultValue)
 	{
-		object value;
-		if (m_values.TryGetValue(key, out value))
-		{
-			return (bool)value;
-		}
-		return defaultValue;
+		return GetValue(key, defaultValue);
 	}
 
 	public void SetBoolValue(string key, bool value)
@@ -64,16 +49,17 @@ public class scProfileTable
 	/// </summary>
 	public DateTime GetDateTimeValue(string key, DateTime? defaultValue = null)
 	{
-		object value;
-		if (m_values.TryGetValue(key, out value))
-		{
-			return (DateTime)value;
-		}
-		return defaultValue ?? DateTime.MinValue;
+		return GetValue(key, defaultValue ?? DateTime.MinValue);
 	}
 
 	public void SetDateTimeValue(string key, DateTime value)
 	{
 		m_values[key] = value;
+	}
+
+	private T GetValue<T>(string key, T defaultValue)
+	{
+		object value;
+		return m_values.TryGetValue(key, out value) ? (T)value : defaultValue;
 	}
 }
