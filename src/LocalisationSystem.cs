@@ -41,9 +41,8 @@ public class LocalisationSystem
 
         string csvDownload = textAsset.text;
 
-        // Splits on '\n' only, so a CRLF file leaves '\r' on the end of each line; the header gets
-        // trimmed but data rows do not.
-        string[] dataset = csvDownload.Split("\n"[0]);
+        // Windows line endings are reduced to '\n' first, so no row keeps a trailing '\r'.
+        string[] dataset = csvDownload.Replace("\r\n", "\n").Split("\n"[0]);
 
         string[] csvOrder = dataset[0].Trim().Split(',');
 
@@ -81,8 +80,8 @@ public class LocalisationSystem
             if (lineData.Count > 1)
             {
                 string key = lineData[0];
-                // A row with fewer fields than the language column throws here.
-                string value = lineData[collumn];
+                // A row with fewer fields than the language column has no translation for it.
+                string value = collumn < lineData.Count ? lineData[collumn] : null;
 
                 if (string.IsNullOrEmpty(value))
                 {
@@ -147,18 +146,17 @@ public class LocalisationSystem
             }
             bool endOfString = i == input.Length - 1;
 
-            if (endOfString)
-            {
-                // The last field is added without the quote Trim used for the others, and it
-                // includes its final character.
-                completeStrings.Add(input.Substring(startIndex));
-            }
-            else if (input[i] == ',' && !insideQuotes)
+            if (input[i] == ',' && !insideQuotes)
             {
 
                 completeStrings.Add(input.Substring(startIndex, i - startIndex).Trim(removeList));
                 startIndex = i + 1;
 
+            }
+            if (endOfString)
+            {
+                // The last field takes the same quote Trim; after a final comma it is empty.
+                completeStrings.Add(input.Substring(startIndex).Trim(removeList));
             }
         }
 

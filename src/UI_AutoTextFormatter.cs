@@ -320,10 +320,13 @@ public class UI_AutoTextFormatter : MonoBehaviour
         // Update turns the component off when no scrolling is needed, so it is turned back on here
         // to be checked again.
         enabled = true;
-        // Only horizontal tickers are recalculated. The ticker test uses the preferred sizes
-        // cached earlier, before they are measured again below.
+        // Only horizontal tickers are recalculated. The ticker test uses the preferred sizes of
+        // the new text, measured first.
         if (m_hasSetup && m_tickerType == TickerType.Horizontal)
         {
+            m_cachedPrefWidth = LayoutUtility.GetPreferredWidth(m_text.GetComponent<RectTransform>());
+            m_cachedPrefHeight = LayoutUtility.GetPreferredHeight(m_text.GetComponent<RectTransform>());
+
             bool shouldTicker = false;
 
             if (m_text.horizontalOverflow == HorizontalWrapMode.Overflow)
@@ -346,9 +349,6 @@ public class UI_AutoTextFormatter : MonoBehaviour
                 m_maskLayoutElement.preferredWidth = preferedwidth;
                 m_maskLayoutElement.minHeight = preferedHeight;
                 m_maskLayoutElement.preferredHeight = preferedHeight;
-
-                m_cachedPrefWidth = LayoutUtility.GetPreferredWidth(m_text.GetComponent<RectTransform>());
-                m_cachedPrefHeight = LayoutUtility.GetPreferredHeight(m_text.GetComponent<RectTransform>());
 
                 workVector = transform.localPosition - (Vector3)GetAlignmentPosition();
 

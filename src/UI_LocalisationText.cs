@@ -12,11 +12,13 @@ public class UI_LocalisationText : MonoBehaviour
 
         if (text != null)
         {
+            // Instance loads the table on first use, which also sets m_currentLanguage and m_font
+            // before the font check below, with or without an ID.
+            LocalisationSystem localisation = LocalisationSystem.Instance;
+
             if (!string.IsNullOrEmpty(m_localisationID))
             {
-                // Instance loads the table on first use, which also sets m_currentLanguage and
-                // m_font before the font check below.
-                text.text = LocalisationSystem.Instance.GetText(m_localisationID);
+                text.text = localisation.GetText(m_localisationID);
             }
 
             // The font is swapped even without an ID, so fixed text still matches the language's

@@ -527,8 +527,8 @@ public class scActionMenu : MonoBehaviour
 		// two lines would record the level that was skipped.
 		scController.setLevel(controller.getLevel() + 1);
 		scController.GameDataInstance.LastLevelPlayed = controller.GetLevelNameForLevelNum(controller.getLevel());
-		// GetCurrentLevelData is cached on first use. After the level changes, it still returns
-		// the level the menu was opened on.
+		// GetCurrentLevelData is cached on first use, so the cache is cleared for the new level.
+		m_currentLevelData = null;
 		if(scController.m_levelToZoneMapping.ContainsKey(GetCurrentLevelData().Scene))
 		{
 			scController.GameDataInstance.LastZonePlayed = scController.m_levelToZoneMapping[GetCurrentLevelData().Scene];

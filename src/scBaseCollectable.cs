@@ -36,6 +36,8 @@ public class scBaseCollectable : MonoBehaviour, iRewindable
 
     private bool m_previousOrbitScriptedEnabled;
 
+    private float m_startSuckSpeed;
+
     private void Awake()
     {
         scRewindManager.AddRewindable(this);
@@ -120,6 +122,7 @@ public class scBaseCollectable : MonoBehaviour, iRewindable
             transform.position = m_startPosition.position;
             transform.rotation = m_startPosition.rotation;
             chase = false;
+            suckSpeed = m_startSuckSpeed;
 
             if (orbitScript != null)
             {
@@ -144,6 +147,7 @@ public class scBaseCollectable : MonoBehaviour, iRewindable
     {
         m_hasRecorded = true;
             m_startPosition = transform.Clone();
+        m_startSuckSpeed = suckSpeed;
 
         if (orbitScript != null)
         {

@@ -961,6 +961,7 @@ public class scGameData
 			string jsonLevel = node["ZoneJson"];
 
 			scController.GameDataInstance.SetZoneUnlockedDebug(saveID);
+			scController.GameDataInstance.SetZoneUnlocked(saveID);
 			TextAsset levelJSONFile = (TextAsset) Resources.Load("Levels/" + jsonLevel);
 			JSONNode jsonLevelNode = JSON.Parse (levelJSONFile.text);
 

@@ -749,12 +749,13 @@ public class scGlobalMenuController : MonoBehaviour
     }
 
     /// <summary>
-    /// This per-instance flag is never cleared here, so the button works once per menu load. The
-    /// sound plays at click time, which is why the logic call passes playaudio false.
+    /// This per-instance flag is never cleared here, so the button works once per menu load, and
+    /// only with a token to spend. The sound plays at click time, which is why the logic call
+    /// passes playaudio false.
     /// </summary>
     public void BonusGameButtonClicked()
     {
-        if (!m_hasClickedBonusGameButton)
+        if (!m_hasClickedBonusGameButton && scController.GameDataInstance.TotalTokens > 0)
         {
             m_hasClickedBonusGameButton = true;
 

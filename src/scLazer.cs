@@ -258,6 +258,12 @@ public class scLazer : MonoBehaviour
     /// </summary>
     IEnumerator GradualSpeedChange(float targetSpeed, float changeSpeed)
     {
+        // A laser without a rotor, which Start allows, has no speed to change.
+        if (m_visualRotate == null)
+        {
+            yield break;
+        }
+
         if (m_visualRotate.m_rotationSpeed > targetSpeed)
         {
             while (m_visualRotate.m_rotationSpeed > targetSpeed)

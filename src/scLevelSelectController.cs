@@ -207,8 +207,8 @@ public class scLevelSelectController : scMenuController
             }
 
             string level = "MenuLevel";
-            // Takes an item from the "MenuLevel" pool. That pool holds 10 items at creation, so a
-            // zone with more levels than are free gets null back here.
+            // Takes an item from the "MenuLevel" pool. That pool holds 10 items at creation and
+            // grows by one for each level past the free ones.
             scLevelMenuItem menuItem = (scLevelMenuItem)m_globalMenuController.GetItemFromPool(level);
             menuItem.PrefabName = level;
             menuItem.LevelDataID = fileName;

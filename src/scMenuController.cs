@@ -428,11 +428,11 @@ public class scMenuController : MonoBehaviour
     }
 
     /// <summary>
-    /// The index is not wrapped here, unlike in MenuItemIsInSelectableSlot.
+    /// The index is wrapped into the list, as in MenuItemIsInSelectableSlot.
     /// </summary>
     protected scMenuItem GetMenuItemInSelectedSpot()
     {
-        int index = m_selectableIndex - m_offSet;
+        int index = ((m_selectableIndex - m_offSet) % m_menuItemList.Length + m_menuItemList.Length) % m_menuItemList.Length;
         return m_menuItemList[index];
     }
 

@@ -94,7 +94,13 @@ public class scMenuPools
             }
             else
             {
-                Debug.LogError("Trying to get element " + key + " Out of pool but pool empty");
+                // An empty pool grows by one item from its prefab; the "MenuZone" key holds
+                // "MenuZoneU" items.
+                GameObject go = Object.Instantiate(Resources.Load(key == "MenuZone" ? "MenuZoneU" : key)) as GameObject;
+                scMenuItem newMenuItem = go.GetComponentInChildren<scMenuItem>();
+                newMenuItem.Init();
+                newMenuItem.Activate();
+                return newMenuItem;
             }
         }
         return null;

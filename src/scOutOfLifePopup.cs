@@ -48,7 +48,11 @@ public class scOutOfLifePopup : MonoBehaviour
 
     public void ClosePopup()
     {
-        scAutomaticQualityDetection.unBlockQualityDetection();
+        // Only the first close releases the block that ShowPopup took.
+        if (!m_closing)
+        {
+            scAutomaticQualityDetection.unBlockQualityDetection();
+        }
         m_popupAnimator.enabled = true;
         m_popupAnimator.CrossFade("NewPopUp_Out", 0.0f);
 
@@ -57,9 +61,9 @@ public class scOutOfLifePopup : MonoBehaviour
 
     void OnDestroy()
     {
-        // Only an active popup still holds the block, so an inactive one must not unblock a second
-        // time.
-        if (gameObject.activeInHierarchy)
+        // Only an active popup that is not closing still holds the block, so no other must unblock
+        // a second time.
+        if (gameObject.activeInHierarchy && !m_closing)
         {
             scAutomaticQualityDetection.unBlockQualityDetection();
         }

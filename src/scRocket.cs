@@ -511,6 +511,7 @@ public class scRocket : MonoBehaviour, iRewindable
                     {
                         theController.levelCompleted();
                     }
+                    break;
                 }
             }
         }

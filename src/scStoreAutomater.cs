@@ -169,7 +169,7 @@ public class scStoreAutomater: MonoBehaviour
         if (!string.IsNullOrEmpty(fullTitle))
         {
             //Cut off the trailing app name
-            if (fullTitle.Contains("Gravity Galaxy"))
+            if (fullTitle.EndsWith("(Gravity Galaxy)"))
             {
                 fullTitle = fullTitle.Remove(fullTitle.Length - 16);
             }

@@ -73,7 +73,6 @@ public class AutoTextRuleTests : GameTest
         EngineHost.Frames(150);
         f.GetComponent<Text>().text = "Short";
         f.RecaculateTextSizeAfterTextChange();
-        f.RecaculateTextSizeAfterTextChange();
         EngineHost.Frames(2);
         Assert.Equal(0f, X(f));
         Assert.False(f.enabled);

@@ -63,12 +63,12 @@ public class BonusGameTests : GameTest
         Assert.Contains("text PowerupsCollected: " + scEndOfBonusGame.m_powerupsCollectedLastGame[0], shown);
         Assert.Contains("text LivesCollected: 1", shown);
 
-        // Then back to the menu; with no token left the button does nothing.
+        // Then back to the menu; with no token left the button does nothing, and the menu stays uncovered.
         Run("frames 300");
         Assert.Equal("LevelSelect", SceneManager.GetActiveScene().name);
-        scGlobalMenuController.BonusGameButtonClickedLogic(false);
-        Run("frames 2");
+        Run("press scGlobalMenuController.BonusGameWindowButtonClicked", "press scGlobalMenuController.BonusGameButtonClicked", "frames 120");
         Assert.Equal("LevelSelect", SceneManager.GetActiveScene().name);
+        Assert.DoesNotContain("animator Fade", Run("show"));
         Assert.Equal(0, Data.TotalTokens);
     }
 

@@ -62,6 +62,34 @@ public class LaserTests : GameTest
         Assert.Equal(1.5f, Beam(Laser("Laser")), 3);
     }
 
+    // A laser without a rotor, which Start allows, switches off and on again with no error.
+    [Fact]
+    public void ALaserWithoutARotorSwitchesWithNoError()
+    {
+        Run("scene LevelLaserScene");
+        scLazer laser = Laser("Laser");
+        laser.m_visualRotate = null;
+        var log = new System.IO.StringWriter();
+        System.IO.TextWriter error = System.Console.Error;
+        System.Console.SetError(log);
+        Debug.enabled = true;
+        try
+        {
+            Run("frames 10");
+            laser.LazerOn = false;
+            Run("frames 10");
+            laser.LazerOn = true;
+            Run("frames 10");
+        }
+        finally
+        {
+            Debug.enabled = false;
+            System.Console.SetError(error);
+        }
+        Assert.DoesNotContain("Exception", log.ToString());
+        Assert.True(laser.m_lazerBeam.activeSelf);
+    }
+
     [Fact]
     public void AStaticLaserIsMeasuredOnce()
     {

@@ -11,7 +11,7 @@ public class LocalisationTests : GameTest
         Text text = null;
         EngineHost.Build(() =>
         {
-            text = SceneKit.Label("Label", null);
+            text = SceneKit.Label("Label", null, "Fixed");
             if (component == typeof(UI_LocalisationText)) text.gameObject.AddComponent<UI_LocalisationText>().m_localisationID = id;
             else text.gameObject.AddComponent(component);
         });
@@ -40,20 +40,36 @@ public class LocalisationTests : GameTest
     [Fact]
     public void EmptyCellIsMarkedAndFirstOfTwoRowsWins()
     {
-        UseFiles("ID,English,French\nA,first,premier\nA,second,second\nB,,vide\n");
+        const string csv = "ID,English,French\r\nA,first,premier\r\nA,second,second\r\nB,,vide\r\nC,\"one, two\"\r\nD,last,\r\n";
+        UseFiles(csv);
         Assert.Equal("first", LocalisationSystem.Instance.GetText("A"));
         Assert.Equal("MISSING_LOCALISATION", LocalisationSystem.Instance.GetText("B"));
+        // A quoted last cell loses its quotes and the line ending.
+        Assert.Equal("one, two", LocalisationSystem.Instance.GetText("C"));
+
+        // In French: a row that stops before the column, or ends with an empty cell, has no text.
+        Restart();
+        UseFiles(csv);
+        Application.systemLanguage = SystemLanguage.French;
+        Assert.Equal("premier", LocalisationSystem.Instance.GetText("A"));
+        Assert.Equal("MISSING_LOCALISATION", LocalisationSystem.Instance.GetText("C"));
+        Assert.Equal("MISSING_LOCALISATION", LocalisationSystem.Instance.GetText("D"));
     }
 
     [Fact]
     public void AnotherLanguagePicksItsColumnFontAndDirection()
     {
+        // Fixed text takes the font even when it is the first to use the table.
         Application.systemLanguage = SystemLanguage.French;
+        Assert.Equal("FrenchFont", LocalisedText(null, typeof(UI_FontChanger)).font.name);
+        Restart();
+        Application.systemLanguage = SystemLanguage.French;
+        Assert.Equal("FrenchFont", LocalisedText(null, typeof(UI_LocalisationText)).font.name);
+
         Text text = LocalisedText("TITLE_BEGIN", typeof(UI_LocalisationText));
         Assert.Equal("Touchez pour commencer", text.text);
         Assert.Equal("FrenchFont", text.font.name);
         Assert.False(LocalisationSystem.m_RightToLeft);
-        Assert.Equal("FrenchFont", LocalisedText(null, typeof(UI_FontChanger)).font.name);
     }
 
     [Fact]

@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using System.Linq;
+using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -45,6 +47,28 @@ public class MenuTests : GameTest
         Run("frames 70");
 
         Assert.Equal("Level1_3Scene", SceneManager.GetActiveScene().name);
+    }
+
+    // A zone with more levels than the level item pool holds at first still lists them all.
+    [Fact]
+    public void AZoneWithElevenLevelsListsThemAll()
+    {
+        string folder = Path.Combine(Path.GetTempPath(), "levels-" + Guid.NewGuid().ToString("N"));
+        foreach (string file in Directory.GetFiles(Resources.folder, "*", SearchOption.AllDirectories))
+        {
+            string copy = Path.Combine(folder, Path.GetRelativePath(Resources.folder, file));
+            Directory.CreateDirectory(Path.GetDirectoryName(copy));
+            File.Copy(file, copy);
+        }
+        string zone1 = Path.Combine(folder, "Levels", "Zone1.json");
+        File.WriteAllText(zone1, File.ReadAllText(zone1).Replace("{\"LevelName\": \"1-1\"", "{\"LevelName\": \"1-0\", \"LevelScene\": \"LevelExtraScene\"}, {\"LevelName\": \"1-1\""));
+        Resources.folder = folder;
+
+        Run("scene LevelSelect", "frames 3", "press scGlobalMenuController.ChangeToZoneSelect", "frames 30");
+        Tap("scZoneSelectController", "1");
+        string shown = Run("frames 30", "show");
+        Assert.Equal(scGlobalMenuController.MenuState.LevelSelectScreen, State);
+        Assert.Contains("text LevelText: 1 - 11", shown);
     }
 
     [Fact]
