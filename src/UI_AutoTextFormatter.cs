@@ -171,7 +171,7 @@ public class UI_AutoTextFormatter : MonoBehaviour
         {
             shouldTicker = m_cachedPrefHeight > m_targetHeight;
         }
-        if ((shouldTicker))
+        if (shouldTicker)
         {
             m_rightToLeftLanguage = LocalisationSystem.m_RightToLeft;
 
@@ -264,13 +264,13 @@ public class UI_AutoTextFormatter : MonoBehaviour
 
                 // Both texts fit their height to their content, so m_cachedPrefHeight matches
                 // their real size during the wrap in VerticalScrollControl.
-                ContentSizeFitter ss = m_textCopy.gameObject.AddComponent<ContentSizeFitter>();
-                ss.horizontalFit = ContentSizeFitter.FitMode.Unconstrained;
-                ss.verticalFit = ContentSizeFitter.FitMode.PreferredSize;
+                ContentSizeFitter copySizeFitter = m_textCopy.gameObject.AddComponent<ContentSizeFitter>();
+                copySizeFitter.horizontalFit = ContentSizeFitter.FitMode.Unconstrained;
+                copySizeFitter.verticalFit = ContentSizeFitter.FitMode.PreferredSize;
 
-                ContentSizeFitter sss = m_text.gameObject.AddComponent<ContentSizeFitter>();
-                sss.horizontalFit = ContentSizeFitter.FitMode.Unconstrained;
-                sss.verticalFit = ContentSizeFitter.FitMode.PreferredSize;
+                ContentSizeFitter textSizeFitter = m_text.gameObject.AddComponent<ContentSizeFitter>();
+                textSizeFitter.horizontalFit = ContentSizeFitter.FitMode.Unconstrained;
+                textSizeFitter.verticalFit = ContentSizeFitter.FitMode.PreferredSize;
 
                 m_texts[0] = m_text;
                 m_texts[1] = m_textCopy;
@@ -279,7 +279,7 @@ public class UI_AutoTextFormatter : MonoBehaviour
             {
                 m_text.horizontalOverflow = HorizontalWrapMode.Overflow;
 
-                workVector = transform.localPosition - (Vector3)GetAlignmentPosition();
+                workVector = transform.localPosition - GetAlignmentPosition();
 
                 // Right-to-left text starts shifted so its end is visible, then scrolls right
                 // first.
@@ -293,8 +293,8 @@ public class UI_AutoTextFormatter : MonoBehaviour
 
                 m_text.transform.localPosition = workVector;
 
-                ContentSizeFitter ss = m_text.gameObject.AddComponent<ContentSizeFitter>();
-                ss.horizontalFit = ContentSizeFitter.FitMode.PreferredSize;
+                ContentSizeFitter textSizeFitter = m_text.gameObject.AddComponent<ContentSizeFitter>();
+                textSizeFitter.horizontalFit = ContentSizeFitter.FitMode.PreferredSize;
 
             }
             m_text.transform.localScale = new Vector3(1, 1, 1);
@@ -350,7 +350,7 @@ public class UI_AutoTextFormatter : MonoBehaviour
                 m_maskLayoutElement.minHeight = preferedHeight;
                 m_maskLayoutElement.preferredHeight = preferedHeight;
 
-                workVector = transform.localPosition - (Vector3)GetAlignmentPosition();
+                workVector = transform.localPosition - GetAlignmentPosition();
 
                 if (m_rightToLeftLanguage)
                 {
@@ -441,11 +441,11 @@ public class UI_AutoTextFormatter : MonoBehaviour
 
             curTxt.gameObject.transform.localPosition = workVector;
 
-            float ss = GetRunOffset();
+            float runOffset = GetRunOffset();
 
             // A text that has scrolled fully above the mask jumps to one text height below the
             // other one, so the loop never shows a gap.
-            if (curRect.localPosition.y - ss > m_maskTransform.rect.height)
+            if (curRect.localPosition.y - runOffset > m_maskTransform.rect.height)
             {
                 Text otherText = m_texts[1];
                 if (i == 1)
@@ -466,13 +466,13 @@ public class UI_AutoTextFormatter : MonoBehaviour
         RectTransform textRectTransform = (RectTransform)m_text.transform;
         // The start offset is half the overflow for a centred pivot and the full overflow for a
         // top pivot. For example, a 200 high text in an 80 high mask gives 60 or 120.
-        float heightDistanceDivisor = (m_cachedPrefHeight - m_maskTransform.rect.height) / 2;
+        float runOffset = (m_cachedPrefHeight - m_maskTransform.rect.height) / 2;
 
         if (textRectTransform.pivot.y == 1)
         {
-            heightDistanceDivisor = m_cachedPrefHeight - m_maskTransform.rect.height;
+            runOffset = m_cachedPrefHeight - m_maskTransform.rect.height;
         }
-        return heightDistanceDivisor;
+        return runOffset;
     }
 
     void HorizontalScrollControl()
@@ -511,7 +511,7 @@ public class UI_AutoTextFormatter : MonoBehaviour
 
     Vector3 GetAlignmentPosition(bool rightAlign = false)
     {
-        Vector3 ss = Vector3.zero;
+        Vector3 alignmentPosition = Vector3.zero;
 
         RectTransform textRectTransform = (RectTransform)m_text.transform;
 
@@ -520,31 +520,31 @@ public class UI_AutoTextFormatter : MonoBehaviour
 
         // By default this is the text's left edge for a centred pivot inside the mask. The checks
         // below handle left-pivot anchor cases.
-        ss.x = m_text.transform.localPosition.x - prefferedWidth / 2.0f + maskWidth / 2.0f;
+        alignmentPosition.x = m_text.transform.localPosition.x - prefferedWidth / 2.0f + maskWidth / 2.0f;
 
         if (textRectTransform.pivot.x == 0 && textRectTransform.anchorMax.x == 1 && textRectTransform.anchorMin.x == 1)
         {
-            ss.x = m_text.transform.localPosition.x;
+            alignmentPosition.x = m_text.transform.localPosition.x;
         }
         else if (textRectTransform.pivot.x == 0 && textRectTransform.anchorMax.x == 1)
         {
-            ss.x = m_text.transform.localPosition.x + maskWidth / 2.0f;
+            alignmentPosition.x = m_text.transform.localPosition.x + maskWidth / 2.0f;
         }
         else if (textRectTransform.pivot.x == 0 && textRectTransform.anchorMax.x == 0)
         {
-            ss.x = m_text.transform.localPosition.x;
+            alignmentPosition.x = m_text.transform.localPosition.x;
         }
 
         if (rightAlign)
         {
-            ss.x += prefferedWidth + padding;
+            alignmentPosition.x += prefferedWidth + padding;
         }
         else
         {
-            ss.x -= padding;
+            alignmentPosition.x -= padding;
         }
 
-        return ss;
+        return alignmentPosition;
     }
 
     private float GetVerticalOffset()

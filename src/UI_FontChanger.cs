@@ -6,7 +6,7 @@ public class UI_FontChanger : MonoBehaviour
     // Use this for initialization
     void Awake()
     {
-        UnityEngine.UI.Text text = GetComponent<UnityEngine.UI.Text>();
+        Text text = GetComponent<Text>();
 
         if (text != null)
         {

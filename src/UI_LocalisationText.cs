@@ -8,7 +8,7 @@ public class UI_LocalisationText : MonoBehaviour
     // Use this for initialization
     void Awake()
     {
-        UnityEngine.UI.Text text = GetComponent<UnityEngine.UI.Text>();
+        Text text = GetComponent<Text>();
 
         if (text != null)
         {
