@@ -26,7 +26,7 @@ public class scMenuPools
             GameObject go = Object.Instantiate(Resources.Load("MenuPoint")) as GameObject;
             scMenuPoint point = go.GetComponent<scMenuPoint>();
             go.SetActive(false);
-            m_menuPointPool.Add(point as scMenuPoint);
+            m_menuPointPool.Add(point);
         }
 
         //--Load Items 
@@ -35,11 +35,11 @@ public class scMenuPools
         GameObject levelPrefab = Resources.Load("MenuLevel") as GameObject;
         for (int i = 0; i < 10; i++)
         {
-            GameObject go = Object.Instantiate(levelPrefab) as GameObject;
+            GameObject go = Object.Instantiate(levelPrefab);
             scLevelMenuItem item = go.GetComponentInChildren<scLevelMenuItem>();
             item.Init();
             item.Deactivate();
-            levelMenuItems.Add(item as scMenuItem);
+            levelMenuItems.Add(item);
         }
         m_poolTable.Add("MenuLevel", levelMenuItems);
 
@@ -48,11 +48,11 @@ public class scMenuPools
         GameObject ZonePrefab = Resources.Load("MenuZoneU") as GameObject;
         for (int i = 0; i < 9; i++)
         {
-            GameObject go = Object.Instantiate(ZonePrefab) as GameObject;
+            GameObject go = Object.Instantiate(ZonePrefab);
             scZoneMenuItem item = go.GetComponentInChildren<scZoneMenuItem>();
             item.Init();
             item.Deactivate();
-            zoneMenuItems.Add(item as scMenuItem);
+            zoneMenuItems.Add(item);
         }
         // The "MenuZoneU" prefab is stored under the key "MenuZone"; callers must use the key, not
         // the prefab name.
@@ -63,11 +63,11 @@ public class scMenuPools
         GameObject ZoneLockedPrefab = Resources.Load("MenuZoneLocked") as GameObject;
         for (int i = 0; i < 9; i++)
         {
-            GameObject go = Object.Instantiate(ZoneLockedPrefab) as GameObject;
+            GameObject go = Object.Instantiate(ZoneLockedPrefab);
             scZoneMenuItem item = go.GetComponentInChildren<scZoneMenuItem>();
             item.Init();
             item.Deactivate();
-            lockedZoneMenuItems.Add(item as scMenuItem);
+            lockedZoneMenuItems.Add(item);
         }
         m_poolTable.Add("MenuZoneLocked", lockedZoneMenuItems);
     }

@@ -88,7 +88,7 @@ public class scOutOfLifePopup : MonoBehaviour
 
             // fill goes from 1 down to 0 as time passes, so hearts fill as 1 - fill; for example,
             // 60 seconds left of 300 gives hearts 0.8 full.
-            float fill = (float)timeLeft.TotalSeconds / (float)scController.LIFE_RECHARGE_TIME;
+            float fill = (float)timeLeft.TotalSeconds / scController.LIFE_RECHARGE_TIME;
             for (int heart = 0; heart < m_heartFillImages.Length; heart++)
             {
                 m_heartFillImages[heart].fillAmount = 1 - fill;
@@ -111,11 +111,11 @@ public class scOutOfLifePopup : MonoBehaviour
         if (!m_hasClickedButton)
         {
             m_hasClickedButton = true;
-            scFyberImplementation worldManager = FindObjectOfType<scFyberImplementation>();
+            scFyberImplementation fyberImplementation = FindObjectOfType<scFyberImplementation>();
 
-            if (worldManager != null)
+            if (fyberImplementation != null)
             {
-                worldManager.PlayVideoAd(AdFinishedCallBack, "LifeRefill");
+                fyberImplementation.PlayVideoAd(AdFinishedCallBack, "LifeRefill");
             }
         }
     }

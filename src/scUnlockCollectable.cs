@@ -126,19 +126,19 @@ public class scUnlockCollectable : scBaseCollectable {
         switch (scItemKing.GetCustomisationCategory(m_item))
         {
             case CustomisationCategory.Material:
-                modelInstance = Instantiate(m_colorModel) as GameObject;
+                modelInstance = Instantiate(m_colorModel);
                 break;
             case CustomisationCategory.Model:
-				modelInstance = Instantiate(m_shipModel) as GameObject;
+				modelInstance = Instantiate(m_shipModel);
                 break;
             case CustomisationCategory.Trail:
-				modelInstance = Instantiate(m_trailModel) as GameObject;
+				modelInstance = Instantiate(m_trailModel);
                 break;
 			case CustomisationCategory.None:
 					if(m_lives == false)
-                    modelInstance = Instantiate(m_powerupModel) as GameObject;
+                    modelInstance = Instantiate(m_powerupModel);
                 else
-                    modelInstance = Instantiate(m_livesModel) as GameObject;
+                    modelInstance = Instantiate(m_livesModel);
                 break;
         }
 
