@@ -108,8 +108,8 @@ public class scLevelSelectController : scMenuController
         }
         else
         {
-            string thing1 = item.LevelName.Replace(" ", string.Empty);
-            string compoundname = thing1 + " (" + item.LevelScene + ")";
+            string levelNameNoSpaces = item.LevelName.Replace(" ", string.Empty);
+            string compoundname = levelNameNoSpaces + " (" + item.LevelScene + ")";
             // The item is kept in a field so the ad callback knows which level to unlock.
             m_targetSkipLevel = item;
             scFyberImplementation fyberImplementation = FindObjectOfType<scFyberImplementation>();
@@ -135,8 +135,8 @@ public class scLevelSelectController : scMenuController
         scAnalyticsLogger logger = FindObjectOfType<scAnalyticsLogger>();
         if (logger != null)
         {
-            string thing1 = m_targetSkipLevel.LevelName.Replace(" ", string.Empty);
-            string compoundname = thing1 + " (" + m_targetSkipLevel.LevelScene + ")";
+            string levelNameNoSpaces = m_targetSkipLevel.LevelName.Replace(" ", string.Empty);
+            string compoundname = levelNameNoSpaces + " (" + m_targetSkipLevel.LevelScene + ")";
             logger.LogEvent(scAnalyticsLogger.EventCategory.LevelStats, compoundname, scAnalyticsLogger.EventLable.LevelSkippedOnLevelSelect, 0);
         }
         Sprite sprite = Resources.Load<Sprite>("Icons/SkipLevel");
@@ -186,11 +186,11 @@ public class scLevelSelectController : scMenuController
         for (int i = 0; i < menuItemsFromJson.Count; i++)
         {
             //--ID is the file name
-            string fileName = (string)menuItemsFromJson[i]["LevelScene"];
-            string songFileName = (string)menuItemsFromJson[i]["BackgroundMusic"];
-            string challengeText = (string)m_menuItemsFromJson[i]["Challenge"];
+            string fileName = menuItemsFromJson[i]["LevelScene"];
+            string songFileName = menuItemsFromJson[i]["BackgroundMusic"];
+            string challengeText = m_menuItemsFromJson[i]["Challenge"];
 
-            string CustomLevelModel = (string)m_menuItemsFromJson[i]["UnlockedModel"];
+            string CustomLevelModel = m_menuItemsFromJson[i]["UnlockedModel"];
 
             bool unlocked = scController.GameDataInstance.GetLevelUnlocked(fileName);
 
@@ -206,11 +206,11 @@ public class scLevelSelectController : scMenuController
                 unlocked = false;
             }
 
-            string level = "MenuLevel";
+            string poolKey = "MenuLevel";
             // Takes an item from the "MenuLevel" pool. That pool holds 10 items at creation and
             // grows by one for each level past the free ones.
-            scLevelMenuItem menuItem = (scLevelMenuItem)m_globalMenuController.GetItemFromPool(level);
-            menuItem.PrefabName = level;
+            scLevelMenuItem menuItem = (scLevelMenuItem)m_globalMenuController.GetItemFromPool(poolKey);
+            menuItem.PrefabName = poolKey;
             menuItem.LevelDataID = fileName;
             string displayLevel = m_zoneData.ZoneNumber + " - " + (i + 1);
             menuItem.LevelName = displayLevel;

@@ -464,24 +464,24 @@ public class scMenuController : MonoBehaviour
             {
                 scMenuPoint temPoint = m_pointList[i];
 
-                float cLow = 1000f;
+                float closestDistance = 1000f;
 
                 //--Set to current position because we want to dsable the location in work
-                Vector3 cLockToPosition = temPoint.transform.position;
+                Vector3 closestLockPosition = temPoint.transform.position;
 
                 //--Find the position to lock into
                 for (int z = 0; z < m_lockPositions.Length; z++)
                 {
                     Vector3 lockerPos = m_lockPositions[z];
                     float distance = Vector3.Distance(temPoint.transform.position, lockerPos);
-                    if (distance < cLow)
+                    if (distance < closestDistance)
                     {
-                        cLow = distance;
-                        cLockToPosition = lockerPos;
+                        closestDistance = distance;
+                        closestLockPosition = lockerPos;
                     }
                 }
                 //--Lerp into location
-                temPoint.LerpToLock(cLockToPosition);
+                temPoint.LerpToLock(closestLockPosition);
             }
 
             //--Disable 

@@ -70,7 +70,7 @@ public class scStoreAutomater: MonoBehaviour
 
                 //We dont want to display some items for var reasons, just set
                 //this to true if we dont want to instantiate this item
-                bool okayToitKisnstan = false;
+                bool skipProduct = false;
 
 
                 //Go through the avilable info 
@@ -103,7 +103,7 @@ public class scStoreAutomater: MonoBehaviour
                     }
                     else
                     {
-                        okayToitKisnstan = true;
+                        skipProduct = true;
                     }
                 }
                 else
@@ -113,7 +113,7 @@ public class scStoreAutomater: MonoBehaviour
                     phsicalPrice = string.Empty;
                 }
 
-                if(!okayToitKisnstan)
+                if(!skipProduct)
                 {
                     //Get Context value counter 
                     string contextValue = (string)allProductsArray[w]["ContextValue"];
