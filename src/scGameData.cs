@@ -185,10 +185,10 @@ public class scGameData
 	/// </summary>
 	public float GetMusicLeveled()
 	{
-		float volume = (float)m_backgroundMusicVolume;
+		float volume = m_backgroundMusicVolume;
 		if ( volume != 0f )
 		{
-			volume = (float)m_backgroundMusicVolume * 0.4f;
+			volume = m_backgroundMusicVolume * 0.4f;
 		}
 
 		return volume;
@@ -558,7 +558,7 @@ public class scGameData
 	public bool CheckDataExistsForLevel(string id)
 	{
 		scLevelData level = GetLevelData(id);
-		return !(level == null);
+		return level != null;
 	}
 
 	/// <summary>
@@ -883,7 +883,7 @@ public class scGameData
 			m_timePredictorUsed = m_profileData.GetTable(ITEM_TABLE_KEY).GetDateTimeValue(TIME_PREDICTOR_USED),
 			m_totalRewinds = m_profileData.GetTable(ITEM_TABLE_KEY).GetIntegerValue(TOTAL_REWIND_POWERUPS, 1),
 			m_totalBoosts = m_profileData.GetTable(ITEM_TABLE_KEY).GetIntegerValue(TOTAL_BOOST_POWERUPS, 1),
-			m_quality = m_profileData.GetTable(GLOBAL_TABLE_KEY).GetIntegerValue(QUALITY_KEY, 2),
+			m_quality = m_profileData.GetTable(GLOBAL_TABLE_KEY).GetIntegerValue(QUALITY_KEY, (int)QualityLevels.High),
 			m_newUnlocks = m_profileData.GetTable(GLOBAL_TABLE_KEY).GetBoolValue(NEW_UNLOCKS_NOTIFICATION, false),
 			m_unlimitedBoosts = m_profileData.GetTable(ITEM_TABLE_KEY).GetBoolValue(UNLIMITED_BOOSTS, false),
 			m_unlimitedRewinds = m_profileData.GetTable(ITEM_TABLE_KEY).GetBoolValue(UNLIMITED_REWINDS, false),

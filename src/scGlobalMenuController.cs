@@ -121,7 +121,7 @@ public class scGlobalMenuController : MonoBehaviour
             return m_analyticLogger;
         }
     }
-    public scGlobalMenuController.MenuState CurrentMenuState
+    public MenuState CurrentMenuState
     {
         get { return m_menuState; }
     }
@@ -759,8 +759,7 @@ public class scGlobalMenuController : MonoBehaviour
         {
             m_hasClickedBonusGameButton = true;
 
-            scUIAudio audioscript = FindObjectOfType<scUIAudio>();
-            audioscript.PlayTokenSpendSFX();
+            FindObjectOfType<scUIAudio>().PlayTokenSpendSFX();
 
             StartCoroutine(GoToLevelAfterFade(BonusGameButtonClickedStarter));
         }
@@ -805,10 +804,10 @@ public class scGlobalMenuController : MonoBehaviour
         JSONArray entries = node["Levels"].AsArray;
         for (int i = 0; i < entries.Count; i++)
         {
-            string level = (string)entries[i]["LevelName"];
-            string scene = (string)entries[i]["LevelScene"];
-            string bgMusic = (string)entries[i]["BackgroundMusic"];
-            string chal = (string)entries[i]["Challenge"];
+            string level = entries[i]["LevelName"];
+            string scene = entries[i]["LevelScene"];
+            string bgMusic = entries[i]["BackgroundMusic"];
+            string chal = entries[i]["Challenge"];
             scJSONLevelData data = new scJSONLevelData();
             data.Level = level;
             data.Scene = scene;
@@ -888,9 +887,9 @@ public class scGlobalMenuController : MonoBehaviour
     /// </summary>
     public void QualityIncreased()
     {
-        if (scController.GameDataInstance.Quality < 2)
+        if (scController.GameDataInstance.Quality < (int)QualityLevels.High)
         {
-            scController.GameDataInstance.Quality = 2;
+            scController.GameDataInstance.Quality = (int)QualityLevels.High;
             UpdateQualityText();
 
             m_automaticQualityDetection.UpdateAll();
