@@ -96,8 +96,7 @@ public class scAsteroid : MonoBehaviour
 	/// </summary>
 	void OnTriggerEnter(Collider other)
 	{
-		scRocket rocket;
-		if (planetType == PlanetTypesKing.PlanetTypes.DeathPlanet && scRocket.m_all.TryGetValue(other, out rocket))
+		if (planetType == PlanetTypesKing.PlanetTypes.DeathPlanet && scRocket.m_all.ContainsKey(other))
 		{
 			FindObjectOfType<scController>().death(true);
 		}

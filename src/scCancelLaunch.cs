@@ -263,7 +263,7 @@ public class scCancelLaunch : MonoBehaviour {
         {
             // A boost needs a detached, living rocket, an unpaused game and no menu touch this
             // frame.
-            if (!m_blockTouchThisFrame && !theRocket.getIsAttached() && !theRocket.isDead() && !(scController.Paused))
+            if (!m_blockTouchThisFrame && !theRocket.getIsAttached() && !theRocket.isDead() && !scController.Paused)
             {
                 // Tutorial boosts are allowed with zero stock and are not deducted below.
                 if (scController.GameDataInstance.TotalBoosts > 0 || scController.GameDataInstance.UnlimitedBoosts ||

@@ -180,7 +180,7 @@ public class scController : MonoBehaviour
 
     /// <summary>
     /// A new scene starts a new attempt. A level scene, however it was reached (the menu, the next
-    /// level, a restart, or straight from the host), becomes the current level: its zone's order is
+    /// level, a restart, or loaded directly), becomes the current level: its zone's order is
     /// loaded when the order held is another zone's, and its music plays.
     /// </summary>
     private void OnSceneStart()

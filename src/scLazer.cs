@@ -32,7 +32,7 @@ public class scLazer : MonoBehaviour
 
     public bool m_isStatic;
 
-    Vector3 workVector = default(Vector3);
+    Vector3 workVector;
 
     Transform m_lazerBeamTransform;
 
@@ -43,7 +43,7 @@ public class scLazer : MonoBehaviour
 
     float m_currentStateTime = 0;
 
-    Ray m_ray = default(Ray);
+    Ray m_ray;
 
     Coroutine m_coroutine;
 
@@ -139,14 +139,12 @@ public class scLazer : MonoBehaviour
                 {
                     displayLength = hit.distance / m_startSize;
 
+                    if (m_lazerOn && !m_lazerImplactParticle.activeInHierarchy)
                     {
-                        if (m_lazerOn && !m_lazerImplactParticle.activeInHierarchy)
-                        {
-                            m_lazerImplactParticle.SetActive(true);
-                        }
-
-                        m_lazerImpactTransform.position = hit.point;
+                        m_lazerImplactParticle.SetActive(true);
                     }
+
+                    m_lazerImpactTransform.position = hit.point;
                 }
                 else if ((m_lazerImplactParticle != null) && m_lazerImplactParticle.activeInHierarchy)
                 {

@@ -79,7 +79,7 @@ public class scRocket : MonoBehaviour, iRewindable
 			if( m_transform == null )
 			{
                 
-                m_transform = base.transform;
+                m_transform = transform;
 
             }
 
@@ -553,7 +553,7 @@ public class scRocket : MonoBehaviour, iRewindable
         m_workDeltaVector.x = m_workDeltaVector.y = 0;
         m_workDeltaVector.x = currentAsteroidScript.Transform.position.x - m_transform.position.x;
         m_workDeltaVector.y = currentAsteroidScript.Transform.position.y - m_transform.position.y;
-        float angle = Mathf.Atan2(m_workDeltaVector.y, m_workDeltaVector.x) * 180 / 3.1415927f;
+        float angle = Mathf.Atan2(m_workDeltaVector.y, m_workDeltaVector.x) * 180 / Mathf.PI;
         m_workDeltaVector.Normalize();
 
         m_workVector0.x = currentAsteroidScript.Transform.position.x + -m_workDeltaVector.x * rad;
