@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Scrolling labels (issue 12) in the level UI the example builds: the power-up panel's pack titles.
+// Scrolling labels in the level UI the example builds: the power-up panel's pack titles.
 public class AutoTextSceneTests : GameTest
 {
     [Fact]

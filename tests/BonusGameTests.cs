@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// The bonus game (issue 10): BonusGame0's pickups unlock a locked item, add a power-up or add lives; the
+// The bonus game: BonusGame0's pickups unlock a locked item, add a power-up or add lives; the
 // end screen shows what was collected and the game returns to the menu.
 public class BonusGameTests : GameTest
 {

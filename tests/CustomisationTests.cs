@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The ship customisation screen of the main menu (issue 13).
+// The ship customisation screen of the main menu.
 public class CustomisationTests : GameTest
 {
     static void OpenScreen()

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Death, rewind and the action menu's power-ups and popups (issue 7), in LevelDeathScene: the ship flies
+// Death, rewind and the action menu's power-ups and popups, in LevelDeathScene: the ship flies
 // up to the plain planet, and from there (or from the start planet) at the death planet.
 public class DeathRewindTests : GameTest
 {

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// In-level controls and the pause menu (issue 6): the hold ring, the trajectory preview, the swipe boost,
+// In-level controls and the pause menu: the hold ring, the trajectory preview, the swipe boost,
 // and the action menu's pause, resume, restart, quit and level select.
 public class InLevelControlTests : GameTest
 {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Lasers (issue 11): the beam measured by a raycast, and the on-off cycle.
+// Lasers: the beam measured by a raycast, and the on-off cycle.
 public class LaserTests : GameTest
 {
     static scLazer Laser(string name) { return GameObject.Find(name).GetComponent<scLazer>(); }

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Level play (issue 4): aim by the planet's turning, launch, fly under gravity, land, finish the level.
+// Level play: aim by the planet's turning, launch, fly under gravity, land, finish the level.
 public class LevelPlayTests : GameTest
 {
     static scAsteroid Planet(string name) { return GameObject.Find(name).GetComponent<scAsteroid>(); }

@@ -2,7 +2,7 @@ using System;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Lives (issue 8): spent on each death, the wait for the refill after the last, the out-of-lives popup.
+// Lives: spent on each death, the wait for the refill after the last, the out-of-lives popup.
 public class LivesTests : GameTest
 {
     static string LivesText { get { return Find<scTotalLivesDisplay>().m_totalLives.text; } }

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// The LevelSelect scene: title, main menu, settings, zone select and level select (issue 5).
+// The LevelSelect scene: title, main menu, settings, zone select and level select.
 public class MenuTests : GameTest
 {
     // A tap on a ring item: the finger down for a frame (it stops the ring's snap), then the button's OnClick.

@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine.Purchasing;
 using Xunit;
 
-// The store screen of the main menu and the purchases (issue 9).
+// The store screen of the main menu and the purchases.
 public class StoreTests : GameTest
 {
     static string[] StoreTitles()
