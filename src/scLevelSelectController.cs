@@ -167,8 +167,8 @@ public class scLevelSelectController : scMenuController
     public override void Init()
     {
         base.Init();
-        TextAsset levelJasonFile = (TextAsset)Resources.Load("Levels/" + m_zoneData.JsonLevelFile);
-        JSONNode levelJson = JSON.Parse(levelJasonFile.text);
+        TextAsset levelJsonFile = (TextAsset)Resources.Load("Levels/" + m_zoneData.JsonLevelFile);
+        JSONNode levelJson = JSON.Parse(levelJsonFile.text);
         m_menuItemsFromJson = levelJson["Levels"] as JSONArray;
     }
 

@@ -65,7 +65,7 @@ public class scStoreAutomater: MonoBehaviour
 
             for(int w = 0; w < allProductsArray.Count; w ++)
             {
-                //All difningin datas that must be from the jason
+                //All difningin datas that must be from the JSON
                 string productID = (string)allProductsArray[w]["ProductID"];
 
                 //We dont want to display some items for var reasons, just set
