@@ -625,10 +625,9 @@ public class scActionMenu : MonoBehaviour
 		
 		DateTime lastTime = scController.GameDataInstance.GetProfileDateTime(scGameData.LAST_FREE_POWERUP_WATCH_TIME + m_iapPanelPowerupType.ToString());
 		
-		// The cooldown is a literal ten minutes; neither TIME_BETWEEN_FREE_POWER_ADS nor
-		// m_minsBetweenFreePowerups is read here. A power-up watched at 12:00 unlocks the button
-		// again at 12:10.
-		m_targetTime = lastTime.AddMinutes(10);
+		// The cooldown is TIME_BETWEEN_FREE_POWER_ADS (ten) minutes, not m_minsBetweenFreePowerups.
+		// A power-up watched at 12:00 unlocks the button again at 12:10.
+		m_targetTime = lastTime.AddMinutes(TIME_BETWEEN_FREE_POWER_ADS);
 		
 		if(DateTime.Now < m_targetTime)
 		{
