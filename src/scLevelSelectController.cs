@@ -108,8 +108,6 @@ public class scLevelSelectController : scMenuController
         }
         else
         {
-            string levelNameNoSpaces = item.LevelName.Replace(" ", string.Empty);
-            string compoundname = levelNameNoSpaces + " (" + item.LevelScene + ")";
             // The item is kept in a field so the ad callback knows which level to unlock.
             m_targetSkipLevel = item;
             scFyberImplementation fyberImplementation = FindObjectOfType<scFyberImplementation>();
